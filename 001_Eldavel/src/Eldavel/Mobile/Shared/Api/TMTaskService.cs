@@ -1,0 +1,87 @@
+using Eldavel.Mobile.Shared.Api.Base;
+using Eldavel.Mobile.Shared.Logging;
+using Eldavel.Mobile.Shared.Models.TM;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace Eldavel.Mobile.Shared.Api
+{
+    /// <summary>
+    /// Task-manager sync service; downloads with the last sync date and known task IDs, and uploads
+    /// completed tasks as JSON.
+    /// </summary>
+    public class TMTaskService : ISyncService<object, object>
+    {
+        #region WebAPI methods
+        const string WEBMETHOD_GETLATEST = @"api/task/TaskManager/GetLatest/V1";
+        const string WEBMETHOD_GETNEWTASKCOUNT = @"api/task/NewTaskCount/{0}";
+        const string WEBMETHOD_SENDCOMPLETED = @"api/task/TaskManager/SendCompleted/v1";
+        const string WEB_REPORTJSONPARAM = "report={0}";
+        const string WEB_REPORTASSETAUDITORURL = @"Pages/AssetAuditor/Index.aspx";
+        #endregion
+
+        /// <summary>
+        /// taskIds must not be null, because the loop enumerates it. Each ID is added as a repeated
+        /// "TaskIDs" form field, for example LastSyncDate=..&amp;TaskIDs=3&amp;TaskIDs=7.
+        /// </summary>
+        public async Task<ServiceResponse<object>> GetLatestTasksAsync(string lastSyncDate, int[] taskIds)
+        {
+            var requestContent = new List<KeyValuePair<string, string>>();
+            requestContent.Add(new KeyValuePair<string, string>("LastSyncDate", lastSyncDate));
+            foreach (var taskId in taskIds)
+                requestContent.Add(new KeyValuePair<string, string>("TaskIDs", taskId.ConvertToString()));
+
+
+            var response = await RESTService.CallAsync<DownloadTMItems>(RequestType.POST, WEBMETHOD_GETLATEST, new FormUrlEncodedContent(requestContent));
+            return response;
+        }
+
+        public async Task<ServiceResponse<int>> GetNewTaskCountAsync(string lastSyncDate)
+        {
+            // The last sync date is placed directly in the URL path.
+            var response = await RESTService.CallAsync<int>(RequestType.GET, string.Format(WEBMETHOD_GETNEWTASKCOUNT, lastSyncDate));
+            return response;
+        }
+
+        public async Task<ServiceResponse<object>> SendCompletedTaskAsync(object uploadData)
+        {
+            var requestContent = new StringContent(uploadData.ConvertToJson(), Encoding.UTF8, Constants.WEB_CONTENTTYPE_JSON);
+            // The bool result is returned as a ServiceResponse of object to satisfy the interface.
+            return (await RESTService.CallAsync<bool>(RequestType.POST, WEBMETHOD_SENDCOMPLETED, requestContent));
+        }
+        /// <summary>
+        /// Posts "report=&lt;data&gt;" as ASCII to the file viewer page and returns the response
+        /// body as a string. Any exception yields null, so callers must treat null as failure.
+        /// </summary>
+        public string GetReportViewAsync(string data)
+        {
+            try
+            {
+                var bytedata = Encoding.ASCII.GetBytes(string.Format(WEB_REPORTJSONPARAM, data));
+                var request = (HttpWebRequest)WebRequest.Create(AppSettings.FileViewerUrl + WEB_REPORTASSETAUDITORURL);
+
+                request.Method = Constants.WEB_REPORTMETHOD;
+                request.ContentType = Constants.WEB_REPORTCONTENTTYPE;
+
+                using (var stream = request.GetRequestStream())
+                {
+                    stream.Write(bytedata, 0, bytedata.Length);
+                }
+
+                var response = (HttpWebResponse)request.GetResponse();
+
+                return new StreamReader(response.GetResponseStream()).ReadToEnd();
+            }
+            catch (Exception ex)
+            {
+                return null;
+            }
+        }
+
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace LIMS.CustomClasses
+{
+    /// <summary>
+    /// Adds no members; it is a distinct type that can be targeted separately from SearchBar.
+    /// </summary>
+    public class CustomSearchBar : SearchBar
+    {
+    }
+}

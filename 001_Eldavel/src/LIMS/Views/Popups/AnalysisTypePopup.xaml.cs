@@ -1,0 +1,17 @@
+using Rg.Plugins.Popup.Pages;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace LIMS.Views.Popups
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    [XamlFilePath("Views\\Popups\\AnalysisTypePopup.xaml")]
+    public partial class AnalysisTypePopup : PopupPage
+    {
+        public AnalysisTypePopup()
+        {
+            // InitializeComponent also sets BindingContext from the XAML Locator resource.
+            InitializeComponent();
+        }
+    }
+}
