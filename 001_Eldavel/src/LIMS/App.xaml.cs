@@ -1,4 +1,5 @@
 using Eldavel.Mobile.Shared.Data;
+using Eldavel.Mobile.Shared.Forms;
 using Eldavel.Mobile.Shared.Forms.Components.Accounts.Views;
 using Eldavel.Mobile.Shared.Logging;
 using LIMS.Helpers;
@@ -19,6 +20,7 @@ namespace LIMS
                 // Loads the merged styles and the "Locator" resource, so they exist before either
                 // page is constructed.
                 InitializeComponent();
+                Util.ImenuNavigation = new MenuNavigation();
 
                 if (!AccountData.HasLocalUser())
                 {

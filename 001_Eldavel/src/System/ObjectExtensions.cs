@@ -10,7 +10,7 @@ namespace System
         /// <summary>
         /// Serializes with Newtonsoft defaults; a null object becomes the text "null".
         /// </summary>
-        public static string ConvertToJson(object obj) => JsonConvert.SerializeObject(obj);
+        public static string ConvertToJson(this object obj) => JsonConvert.SerializeObject(obj);
         public static string ToJson(this object obj) => ConvertToJson(obj);
         #endregion
 

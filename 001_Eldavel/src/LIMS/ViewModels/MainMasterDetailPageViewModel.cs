@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Eldavel.Mobile;
+using Eldavel.Mobile.Shared;
 using Eldavel.Mobile.Shared.Data.LIMS;
 using Eldavel.Mobile.Shared.Forms.Components.Accounts;
 using Eldavel.Mobile.Shared.Forms.Components.FileSystem;

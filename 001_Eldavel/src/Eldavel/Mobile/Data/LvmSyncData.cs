@@ -406,7 +406,7 @@ namespace Eldavel.Mobile.Data
                 var responses = DataService.ExecuteQuery<UploadAssetResponse>($@"SELECT ar.TaskObsID, Response AS ResponseJson, RagResult FROM Asset_Response ar INNER JOIN Map_TaskObservation mto ON mto.TaskObsID = ar.TaskObsID WHERE TaskID IN ({taskIDs}) AND AssetID = {asset.AssetID};");
 
                 var attributes = DataService.ExecuteQuery<UploadAssetAttributeValue>($@"SELECT AttributeValueID, AttributeValue, AssetID FROM Asset_AttributeValue WHERE AssetID = {task.AssetID}");
-                var assetSamples = DataService.ExecuteQuery<UploadAssetSample>($@"SELECT SampleID, AssetID, AnalysisTypeID, DateOfSample, SampleResultID, DateOfResult, MatrixTypeId, Temperature FROM Asset_Sample WHERE AssetID = {task.AssetID}");
+                var assetSamples = DataService.ExecuteQuery<SamplesTaken>($@"SELECT SampleID, AssetID, AnalysisTypeID, DateOfSample, SampleResultID, DateOfResult, MatrixTypeId, Temperature FROM Asset_Sample WHERE AssetID = {task.AssetID}");
 
                 //Homeless photos
                 photos.AddRange(FormatePhoto(task.TaskID, task.EntityID));
@@ -416,7 +416,7 @@ namespace Eldavel.Mobile.Data
                 asset.Notes = notes.Any() ? notes.ToArray() : new UploadEntityNote[0];
                 asset.AssetResponses = responses != null ? responses.ToArray() : new UploadAssetResponse[0];
                 asset.AttributeValues = attributes != null ? attributes.ToArray() : new UploadAssetAttributeValue[0];
-                asset.AssetSamples = assetSamples != null ? assetSamples.ToArray() : new UploadAssetSample[0];
+                asset.AssetSamples = assetSamples != null ? assetSamples.ToArray() : new SamplesTaken[0];
                 asset.RAG = DetermineRAGResult(asset.AssetResponses);
 
                 if (asset.Photos != null && asset.Photos.Any())

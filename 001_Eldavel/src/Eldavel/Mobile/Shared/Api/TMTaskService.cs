@@ -1,6 +1,6 @@
 using Eldavel.Mobile.Shared.Api.Base;
 using Eldavel.Mobile.Shared.Logging;
-using Eldavel.Mobile.Shared.Models.TM;
+using Eldavel.Mobile.Shared.Models.LMV;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -37,7 +37,7 @@ namespace Eldavel.Mobile.Shared.Api
                 requestContent.Add(new KeyValuePair<string, string>("TaskIDs", taskId.ConvertToString()));
 
 
-            var response = await RESTService.CallAsync<DownloadTMItems>(RequestType.POST, WEBMETHOD_GETLATEST, new FormUrlEncodedContent(requestContent));
+            var response = await RESTService.CallAsync<DownloadLvmItems>(RequestType.POST, WEBMETHOD_GETLATEST, new FormUrlEncodedContent(requestContent));
             return response;
         }
 

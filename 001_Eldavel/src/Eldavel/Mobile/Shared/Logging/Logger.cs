@@ -4,6 +4,8 @@ using System.Text;
 
 namespace Eldavel.Mobile.Shared.Logging
 {
+    using Environment = System.Environment;
+
     /// <summary>
     /// Static file logger: writes to AppSettings.LogFilePath and rolls to a new file once the
     /// current one reaches the size limit.

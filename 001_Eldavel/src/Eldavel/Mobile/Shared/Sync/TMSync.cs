@@ -6,7 +6,7 @@ using Eldavel.Mobile.Models.Sync;
 using Eldavel.Mobile.Shared.Api;
 using Eldavel.Mobile.Shared.Extensions;
 using Eldavel.Mobile.Shared.Logging;
-using Eldavel.Mobile.Shared.Models.TM;
+using Eldavel.Mobile.Shared.Models.LMV;
 using Eldavel.Mobile.Shared.Network;
 
 namespace Eldavel.Mobile.Shared.Sync
@@ -29,7 +29,7 @@ namespace Eldavel.Mobile.Shared.Sync
         {
             bool hasNewData = false;
             string lastSyncDate = AppSettings.SyncSettings.LastSyncDateFormatted;
-            int[] taskIds = TMSyncData.GetTaskIds();
+            int[] taskIds = LvmSyncData.GetTaskIds();
 
             Logger.LogInfo(CLASSNAME, nameof(DownloadSync), "Downloading data from server", lastSyncDate);
 
@@ -39,7 +39,7 @@ namespace Eldavel.Mobile.Shared.Sync
             if (response != null && response.Success)
             {
                 // process and save downloaded data
-                var downloadItems = response.Result as DownloadTMItems;
+                var downloadItems = response.Result as DownloadLvmItems;
 
                 // process alerts
                 if (downloadItems.Alert != null)
@@ -59,7 +59,7 @@ namespace Eldavel.Mobile.Shared.Sync
                 if (downloadItems.HasData())
                 {
                     Logger.LogInfo(CLASSNAME, nameof(DownloadSync), "New data downloaded");
-                    TMSyncData.InsertDownloadedData(downloadItems);
+                    LvmSyncData.InsertDownloadedData(downloadItems);
 
                     if (AppSettings.SyncSettings.NotificationsEnabled)
                     {
@@ -99,7 +99,7 @@ namespace Eldavel.Mobile.Shared.Sync
                 return;
             }
 
-            foreach (UploadTMItem item in uploadData)
+            foreach (UploadLvmItem item in uploadData)
             {
                 if (!AppSettings.SyncSettings.HasInternetAccess)
                 {
@@ -121,8 +121,8 @@ namespace Eldavel.Mobile.Shared.Sync
                             Logger.MessageTaskLogger(LogLevel.Info, CLASSNAME, nameof(UploadSync), item?.Task?.TaskID ?? 0, "ErrorCode : " + response.ErrorCode + "_" + item.ToJson());
 
                             // purge data from db
-                            TMSyncData.DeleteUploadItemData(item);
-                            TMSyncData.DeleteAssociatedFiles(item);
+                            LvmSyncData.DeleteUploadItemData(item);
+                            LvmSyncData.DeleteAssociatedFiles(item);
                         }
                         else
                         {
@@ -162,13 +162,13 @@ namespace Eldavel.Mobile.Shared.Sync
                 object item = AppSettings.SyncData.GetUploadItem(taskId);
                 if (item != null)
                 {
-                    UploadTMItem tm = (UploadTMItem)item;
-                    TMSyncData.DeleteUploadItemData(tm);
-                    TMSyncData.DeleteAssociatedFiles(tm);
+                    UploadLvmItem tm = (UploadLvmItem)item;
+                    LvmSyncData.DeleteUploadItemData(tm);
+                    LvmSyncData.DeleteAssociatedFiles(tm);
                 }
                 else
                 {
-                    TMSyncData.DeleteUploadItemData(taskId);
+                    LvmSyncData.DeleteUploadItemData(taskId);
                 }
             }
         }

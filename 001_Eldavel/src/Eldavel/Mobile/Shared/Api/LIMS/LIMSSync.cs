@@ -120,7 +120,7 @@ namespace Eldavel.Mobile.Shared.Api.LIMS
 					{
 						var list = (((IEnumerable<dynamic>)serviceResponse.Result)?.Cast<object>())?.Select(x => x.ToString())?.ToList();
 						Logger.LogDebug(CLASSNAME, nameof(UploadSync), "Duplicate Sample - CocNo:", serviceResponse.Result.ToJson());
-						AppSettings.PushCriticalAlert?.Invoke($"The below listed Samples are not saved since its the duplicate record : {Environment.NewLine}{string.Join(", ", list)}.");
+						AppSettings.PushCriticalAlert?.Invoke($"The below listed Samples are not saved since its the duplicate record : {System.Environment.NewLine}{string.Join(", ", list)}.");
 					}
 
 					Logger.LogDebug(CLASSNAME, nameof(UploadSync), "Upload complete", serviceResponse);

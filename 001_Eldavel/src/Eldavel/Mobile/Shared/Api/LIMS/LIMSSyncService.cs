@@ -1,3 +1,4 @@
+using System;
 using Eldavel.Mobile.Shared.Api.Base;
 using Eldavel.Mobile.Shared.Models.LIMS.Sync;
 using System.Collections.Generic;

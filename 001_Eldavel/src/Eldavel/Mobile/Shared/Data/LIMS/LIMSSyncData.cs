@@ -1,6 +1,6 @@
+using System;
 using Eldavel.Mobile.Data;
 using Eldavel.Mobile.Shared.Data;
-using Eldavel.Mobile.Shared.Models.LIMS;
 using Eldavel.Mobile.Shared.Models.LIMS.DbModel;
 using Eldavel.Mobile.Shared.Models.LIMS.Sync;
 using Eldavel.Mobile.Shared.Sync;

@@ -97,7 +97,7 @@ namespace Eldavel.Mobile.Shared.Forms.Components.Accounts
 
                     // A connectivity drop also lands here, so only a successful status may
                     // continue to the data checks.
-                    if (Sync.SyncService.Instance.Status != SyncStatus.Successful)
+                    if (Sync.SyncService.Instance.Status != SyncStatus.UpToDate)
                     {
                         await Alert.ShowAlertAsync(Constants.HEADING_WARNING, Constants.ALERT_PROBLEMUPLOADING);
                         return;

@@ -1,0 +1,82 @@
+using System.Linq;
+using Eldavel.Mobile.Shared.Encryption;
+using Eldavel.Mobile.Shared.Models;
+
+namespace Eldavel.Mobile.Shared.Data
+{
+    /// <summary>
+    /// Keeps the signed-in user, with the password encrypted, in the LocalUser table, and in
+    /// AppSettings.LocalUser while the app runs.
+    /// </summary>
+    public static class AccountData
+    {
+        [Table("LocalUser")]
+        private class LocalUserRow
+        {
+            [PrimaryKey]
+            public int PersonID { get; set; }
+            public int OrgID { get; set; }
+            public string FullName { get; set; }
+            public string Username { get; set; }
+            public string Email { get; set; }
+            public string PEncrypted { get; set; }
+        }
+
+        public static bool HasLocalUser()
+        {
+            return GetLocalUser() != null;
+        }
+
+        /// <summary>
+        /// The stored user with the password decrypted, as the re-login of RESTService sends it;
+        /// null when nobody is signed in.
+        /// </summary>
+        public static UserAccount GetLocalUser()
+        {
+            using (var connection = new SQLiteConnection(AppSettings.DbPath))
+            {
+                var row = connection.Query<LocalUserRow>("SELECT * FROM LocalUser").FirstOrDefault();
+                AppSettings.LocalUser = row == null ? null : new UserAccount
+                {
+                    PersonID = row.PersonID,
+                    OrgID = row.OrgID,
+                    FullName = row.FullName,
+                    Username = row.Username,
+                    Email = row.Email,
+                    Password = new Encryptor().Decrypt(row.PEncrypted, AppSettings.SaltKey)
+                };
+            }
+
+            return AppSettings.LocalUser;
+        }
+
+        public static void SetLocalUser(UserLoginAccount user)
+        {
+            using (var connection = new SQLiteConnection(AppSettings.DbPath))
+            {
+                connection.Execute("DELETE FROM LocalUser");
+                connection.Insert(new LocalUserRow
+                {
+                    PersonID = user.PersonID,
+                    OrgID = user.OrgID,
+                    FullName = user.FullName,
+                    Username = user.Username,
+                    Email = user.Email,
+                    PEncrypted = user.PEncrypted
+                });
+            }
+
+            AppSettings.LocalUser = user;
+        }
+
+        public static void ClearLocalUser()
+        {
+            using (var connection = new SQLiteConnection(AppSettings.DbPath))
+            {
+                connection.Execute("DELETE FROM LocalUser");
+            }
+
+            AppSettings.LocalUser = null;
+        }
+    }
+}

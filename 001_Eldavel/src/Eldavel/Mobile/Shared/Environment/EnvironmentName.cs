@@ -1,0 +1,10 @@
+namespace Eldavel.Mobile.Shared.Environment
+{
+    public enum EnvironmentName
+    {
+        DEV,
+        DT,
+        QA,
+        LIVE
+    }
+}
