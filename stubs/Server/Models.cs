@@ -1,5 +1,6 @@
 // Stand-in for the lab's server (LIMS REST API): the shapes it reads and writes. Download rows use
 // the client's names (Models/LIMS/Sync/DownloadData.cs), upload rows those of UploadData.cs.
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 
@@ -52,7 +53,7 @@ public sealed record Envelope(bool Success, int ErrorCode, string? Message, obje
 public static class Json
 {
     /// <summary>Answers: PascalCase as named, nulls written.</summary>
-    public static readonly JsonSerializerOptions Out = new() { PropertyNamingPolicy = null };
+    public static readonly JsonSerializerOptions Out = new() { PropertyNamingPolicy = null, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
     /// <summary>Requests and the seed file: any case, numbers also as strings.</summary>
     public static readonly JsonSerializerOptions In = new()
     {
@@ -61,7 +62,8 @@ public static class Json
         ReadCommentHandling = JsonCommentHandling.Skip,
         AllowTrailingCommas = true,
     };
-    public static readonly JsonSerializerOptions File = new(In) { WriteIndented = true };
+    /// <summary>store.json: readable, indented.</summary>
+    public static readonly JsonSerializerOptions File = new(In) { WriteIndented = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 }
 
 // ---- seed (seed.json) ----
@@ -189,15 +191,24 @@ public sealed class DownloadData
 
 // ---- stored state (<DataDir>/store.json) ----
 
-public sealed class StoredSite : SiteRow
+/// <summary>A site, building or asset made from an upload.</summary>
+public interface IUploaded
 {
     /// <summary>The id the uploading device used for it.</summary>
+    int LocalId { get; }
+    string? UploadedBy { get; }
+    /// <summary>Change stamp: GetLatest with a LastSyncDate returns rows changed at or after it.</summary>
+    DateTime Changed { get; set; }
+}
+
+public sealed class StoredSite : SiteRow, IUploaded
+{
     public int LocalId { get; set; }
     public string? UploadedBy { get; set; }
     public DateTime Changed { get; set; }
 }
 
-public sealed class StoredBuilding : BuildingRow
+public sealed class StoredBuilding : BuildingRow, IUploaded
 {
     public string? Address { get; set; }
     public int LocalId { get; set; }
@@ -205,7 +216,7 @@ public sealed class StoredBuilding : BuildingRow
     public DateTime Changed { get; set; }
 }
 
-public sealed class StoredAsset : AssetRow
+public sealed class StoredAsset : AssetRow, IUploaded
 {
     public int LocalId { get; set; }
     public string? UploadedBy { get; set; }

@@ -94,7 +94,7 @@ namespace LimsServer
             // E4 password reset; the email is the raw rest of the path ("@", "." and "+" included).
             app.MapPost("api/registrationlims/limsregisterpasswordreset/{*email}", (string? email) =>
             {
-                var code = store.RequestPasswordReset(Uri.UnescapeDataString(email ?? ""));
+                var code = store.RequestPasswordReset(email);
                 return Reply(code == ErrorCodes.None ? Envelope.Ok(true) : Envelope.Fail(code));
             });
 

@@ -168,9 +168,10 @@ public sealed class Store
     /// that scope, or when a sample's PrimaryOrgId is not a client in scope, its SecondaryOrgId is not
     /// a lab linked to that client, or neither is the user's own org. Refused with AlreadyComplete
     /// when a sample's ClientReference names a completed job of its PrimaryOrgId. Otherwise each
-    /// site/building/asset of the payload gets a new server id (children follow their parent's), and
-    /// samples are stored once per SampleId and CocNo; those whose CocNo the server already held are
-    /// skipped and returned.
+    /// site/building/asset of the payload gets a new server id (children follow their parent's) unless
+    /// the same user stored it before (same device id, name and parent: a resend), and samples are
+    /// stored once per SampleId and CocNo; those whose CocNo the server already held are skipped and
+    /// returned.
     /// </summary>
     public (int Code, string? Message, List<string>? Duplicates) Upload(SeedUser user, UploadData data)
     {
@@ -191,6 +192,7 @@ public sealed class Store
         var newBuildings = new List<StoredBuilding>();
         var newAssets = new List<StoredAsset>();
         Dictionary<int, int> siteMap = [], buildingMap = [], assetMap = []; // the device's id -> server id
+        var restamp = new List<IUploaded>();
         var found = new List<(UploadSample Sample, int AssetId)>();
         int nextSite = AllSites().Select(x => x.Row.SiteId).DefaultIfEmpty().Max() + 1;
         int nextBuilding = AllBuildings().Select(x => x.Row.BuildingId).DefaultIfEmpty().Max() + 1;
@@ -200,6 +202,15 @@ public sealed class Store
         {
             if (!scope.Contains(orgId))
                 throw new Refusal(ErrorCodes.NoPermission, $"{who} may not upload {what} for organisation {orgId}.");
+        }
+
+        // The same row sent again by the same user (e.g. after a lost answer): the stored one, stamped anew
+        // once the upload is accepted so that the next download carries it.
+        T? Resent<T>(IEnumerable<T> rows) where T : class, IUploaded
+        {
+            var row = rows.FirstOrDefault(r => r.UploadedBy == who);
+            if (row is not null) restamp.Add(row);
+            return row;
         }
 
         // A reference to a row not made in this payload is a server id.
@@ -226,6 +237,8 @@ public sealed class Store
         {
             if (siteMap.TryGetValue(s.SiteId, out var id)) return id;
             Allowed(s.OrgId, $"site '{s.SiteName}'");
+            if (Resent(state.Sites.Where(r => r.LocalId == s.SiteId && r.OrgId == s.OrgId && Same(r.SiteName, s.SiteName))) is { } again)
+                return siteMap[s.SiteId] = again.SiteId;
             newSites.Add(new StoredSite
             {
                 SiteId = id = nextSite++, SiteName = s.SiteName, OrgId = s.OrgId, LocalId = s.SiteId, UploadedBy = who, Changed = now,
@@ -237,9 +250,12 @@ public sealed class Store
         {
             if (buildingMap.TryGetValue(b.BuildingId, out var id)) return id;
             Allowed(b.OrgId, $"building '{b.BuildingName}'");
+            var site = siteId ?? SiteRef(b.SiteId);
+            if (Resent(state.Buildings.Where(r => r.LocalId == b.BuildingId && r.SiteId == site && r.OrgId == b.OrgId && Same(r.BuildingName, b.BuildingName))) is { } again)
+                return buildingMap[b.BuildingId] = again.BuildingId;
             newBuildings.Add(new StoredBuilding
             {
-                BuildingId = id = nextBuilding++, BuildingName = b.BuildingName, SiteId = siteId ?? SiteRef(b.SiteId), OrgId = b.OrgId,
+                BuildingId = id = nextBuilding++, BuildingName = b.BuildingName, SiteId = site, OrgId = b.OrgId,
                 Address = b.Address, LocalId = b.BuildingId, UploadedBy = who, Changed = now,
             });
             return buildingMap[b.BuildingId] = id;
@@ -249,9 +265,13 @@ public sealed class Store
         {
             if (assetMap.TryGetValue(a.AssetId, out var id)) return id;
             Allowed(a.OrgId, $"asset '{a.AssetName}'");
+            var building = buildingId ?? BuildingRef(a.BuildingId);
+            if (Resent(state.Assets.Where(r => r.LocalId == a.AssetId && r.BuildingId == building && r.OrgId == a.OrgId && r.AssetTypeId == a.AssetTypeId
+                    && Same(r.AssetName, a.AssetName) && Same(r.AreaName, a.AreaName) && Same(r.SpaceName, a.SpaceName))) is { } again)
+                return assetMap[a.AssetId] = again.AssetId;
             newAssets.Add(new StoredAsset
             {
-                AssetId = id = nextAsset++, AssetName = a.AssetName, BuildingId = buildingId ?? BuildingRef(a.BuildingId),
+                AssetId = id = nextAsset++, AssetName = a.AssetName, BuildingId = building,
                 AssetTypeId = a.AssetTypeId, AreaName = a.AreaName, SpaceName = a.SpaceName, OrgId = a.OrgId,
                 LocalId = a.AssetId, UploadedBy = who, Changed = now,
             });
@@ -315,6 +335,7 @@ public sealed class Store
             });
         }
 
+        foreach (var row in restamp) row.Changed = now;
         state.Sites.AddRange(newSites);
         state.Buildings.AddRange(newBuildings);
         state.Assets.AddRange(newAssets);

@@ -132,9 +132,8 @@ namespace LIMS.ViewModels
                         return;
                     }
                 }
-                // This local shadows the JobId field, so the field is not set here; the new id
-                // reaches MatrixTypePage only through its LoadDataAction.
-                var JobId =InsertOrUpdateJob();
+                // The new id is kept in JobId and handed to MatrixTypePage through its LoadDataAction.
+                JobId =InsertOrUpdateJob();
                 MainMasterDetailPage.PushPageAction?.Invoke(new MatrixTypePage());
                 MatrixTypePageViewModel.LoadDataAction?.Invoke(JobId);
             }
@@ -149,8 +148,8 @@ namespace LIMS.ViewModels
         {
             try
             {
-                // JobId is the field set by EditData; it stays 0 when the building had no saved
-                // job when the page opened.
+                // JobId is the field set by EditData or AddSample; it stays 0 while the building
+                // has no saved job.
                 if (SampleData.GetSamplesCollectedbyJobId(JobId) == 0)
                 {
                     DependencyService.Get<INotification>().Alert("No sample collected", TSpan.TLong);

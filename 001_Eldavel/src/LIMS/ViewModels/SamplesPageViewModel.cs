@@ -190,7 +190,7 @@ namespace LIMS.ViewModels
                 _selectedSample = grid.BindingContext as AssetSample;
                 var samples = SampleData.GetSamplesById(_selectedSample.SampleId);
                 var jobname = SampleData.GetSamplesAndMatrix(samples.JobId);
-                var matrix = jobname.FirstOrDefault();
+                var matrix = jobname.FirstOrDefault(x => x.MatrixTypeId == samples.MatrixTypeId);
                 // The details page is pushed before its action is called, because that page's view
                 // model sets the action when it is built.
                 MainMasterDetailPage.PushPageAction?.Invoke(new SampleDetailsPage());

@@ -214,7 +214,10 @@ namespace Eldavel.Mobile.Data
             return default;
         }
 
-        public static void ExecuteNonQuery(string query)
+        /// <summary>
+        /// Returns the number of rows changed, or 0 when the statement fails and is not repaired.
+        /// </summary>
+        public static int ExecuteNonQuery(string query)
         {
             try
             {
@@ -232,18 +235,16 @@ namespace Eldavel.Mobile.Data
                         CommandText = query
                     };
 
-                    command.ExecuteNonQuery();
-
-                    return;
+                    return command.ExecuteNonQuery();
                 }
             }
             catch (Exception exception)
             {
                 if (HandleException(exception))
-                    ExecuteNonQuery(query);
+                    return ExecuteNonQuery(query);
             }
 
-            return;
+            return 0;
         }
 
         /// <summary>

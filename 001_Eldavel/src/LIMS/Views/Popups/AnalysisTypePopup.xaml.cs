@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 namespace LIMS.Views.Popups
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views\\Popups\\AnalysisTypePopup.xaml")]
     public partial class AnalysisTypePopup : PopupPage
     {
         public AnalysisTypePopup()

@@ -33,6 +33,11 @@ namespace Eldavel.Mobile.Shared.Forms.Components.Alerts
             await ShowAlertAsync(title, message, "OK", null, true);
         }
 
+        public static async Task ShowAlertAsync(string title, string message, Action<object> action)
+        {
+            await ShowAlertAsync(title, message, "OK", action, true);
+        }
+
         public static async Task ShowAlertAsync(string title, string message, Action<object> action, bool isDismiss)
         {
             await ShowAlertAsync(title, message, "OK", action, isDismiss);

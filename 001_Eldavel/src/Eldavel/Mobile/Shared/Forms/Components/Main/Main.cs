@@ -1,0 +1,4 @@
+// SignaturePage imports this namespace; none of the types it uses is declared here.
+namespace Eldavel.Mobile.Shared.Forms.Components.Main
+{
+}
