@@ -7,11 +7,10 @@
 //   ApiKey    the X-ACL-Key the app sends (MainActivity's LIVE key)
 //   SeedFile  seed data (seed.json)
 //   DataDir   folder of store.json (data)
-// Relative paths are taken from the content root: --contentRoot when given, else the folder of the
-// built server (where appsettings.json and seed.json are copied).
+// Relative paths are taken from the content root: --contentRoot when given (itself relative to the
+// current folder), else the folder of the built server (where appsettings.json and seed.json are copied).
 // Start: dotnet run --project stubs/Server [-- --DataDir /tmp/x]
 using LimsServer;
-using Microsoft.Extensions.Configuration;
 
 ServerApp.Build(args).Run();
 
@@ -28,7 +27,9 @@ namespace LimsServer
             var builder = WebApplication.CreateBuilder(new WebApplicationOptions
             {
                 Args = args,
-                ContentRootPath = given["contentRoot"] is null ? AppContext.BaseDirectory : null,
+                // A relative --contentRoot is taken from the current folder (the host alone would take it
+                // from the binaries' folder).
+                ContentRootPath = given["contentRoot"] is { } contentRoot ? Path.GetFullPath(contentRoot) : AppContext.BaseDirectory,
             });
             var cfg = builder.Configuration;
             var root = builder.Environment.ContentRootPath;
