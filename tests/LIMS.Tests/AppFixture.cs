@@ -57,7 +57,7 @@ namespace LIMS.Tests
 
         protected string SignIn(string email = Sampler, string password = SamplerPassword)
         {
-            Phone.Do($"type {Phone.Find("Email")} {email}");
+            Phone.Do($"type {Phone.Find("Username")} {email}");
             Phone.Do($"type {Phone.Find("Password")} {password}");
             Phone.Do($"tap {Phone.Find("SIGN IN")}");
             return Phone.Wait();

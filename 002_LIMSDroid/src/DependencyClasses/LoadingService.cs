@@ -1,3 +1,4 @@
+using System.Linq;
 using Eldavel.Mobile.Shared.Forms.Components.Loading.Views;
 using Eldavel.Mobile.Shared.Forms.Interfaces;
 using LIMS.Droid.DependencyClasses;
@@ -20,7 +21,8 @@ namespace LIMS.Droid.DependencyClasses
         {
             Device.BeginInvokeOnMainThread(() =>
             {
-                if (_loadingPage != null)
+                // A page left from an earlier run of the activity is no longer on the stack.
+                if (_loadingPage != null && PopupNavigation.Instance.PopupStack.Contains(_loadingPage))
                     return;
 
                 _loadingPage = new PopupPage { CloseWhenBackgroundIsClicked = false, Content = new LoadingView() };
@@ -32,7 +34,7 @@ namespace LIMS.Droid.DependencyClasses
         {
             Device.BeginInvokeOnMainThread(() =>
             {
-                if (_loadingPage == null)
+                if (_loadingPage == null || !PopupNavigation.Instance.PopupStack.Contains(_loadingPage))
                     return;
 
                 PopupNavigation.Instance.RemovePageAsync(_loadingPage, false);
