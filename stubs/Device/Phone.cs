@@ -271,7 +271,8 @@ namespace LIMS.Device
 
         private static string ReadOneLine(string text) => ScreenReader.OneLine(text);
 
-        /// <summary>Stops the phone: ends its UI thread (the app's singletons and timers stay in the process).</summary>
+        /// <summary>Stops the phone as Android ends the app's process: ends its UI thread and the app's sync
+        /// service, whose timer and event handlers would otherwise outlive the activity.</summary>
         public void Stop()
         {
             if (!_running)
@@ -286,6 +287,7 @@ namespace LIMS.Device
             _stop.Cancel();
             _loop?.Post(() => { });
             _thread.Join(TimeSpan.FromSeconds(10));
+            Eldavel.Mobile.Shared.Sync.SyncService.Instance.Dispose();
             DeviceLog.LineAdded -= OnDeviceLine;
             if (_loop != null)
             {

@@ -96,7 +96,8 @@ namespace LimsServer
             app.MapPost("api/registrationlims/limsregisterpasswordreset/{*email}", (string? email) =>
             {
                 var code = store.RequestPasswordReset(email);
-                return Reply(code == ErrorCodes.None ? Envelope.Ok(true) : Envelope.Fail(code));
+                // The client reads this answer as a bool result, which cannot be null.
+                return Reply(code == ErrorCodes.None ? Envelope.Ok(true) : Envelope.Fail(code) with { Result = false });
             });
 
             // E5 can connect: reached only past the key check.

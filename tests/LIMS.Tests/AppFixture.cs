@@ -44,7 +44,8 @@ namespace LIMS.Tests
         }
 
         /// <summary>
-        /// The folder where the server keeps what it is sent (store.json).
+        /// The folder where the server keeps what it is sent (store.json): LIMS_SERVER_DATA when
+        /// the server was started outside the tests.
         /// </summary>
         protected static string ServerData => _serverData;
 
@@ -60,7 +61,19 @@ namespace LIMS.Tests
             Phone.Do($"type {Phone.Find("Username")} {email}");
             Phone.Do($"type {Phone.Find("Password")} {password}");
             Phone.Do($"tap {Phone.Find("SIGN IN")}");
-            return Phone.Wait();
+            Phone.Wait();
+            // The first sync asks for a client or lab once it has finished.
+            if (Phone.TopPageName != "LoginPage")
+                WaitFor(() => Phone.TopPageName == "SelectOrgPopup");
+            return Phone.Screen();
+        }
+
+        protected static bool WaitFor(Func<bool> condition, int seconds = 20)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!condition() && clock.Elapsed.TotalSeconds < seconds)
+                System.Threading.Thread.Sleep(200);
+            return condition();
         }
 
         public void Dispose()
@@ -76,16 +89,17 @@ namespace LIMS.Tests
                 if (CanConnect())
                     return;
 
-                var dll = Directory.GetFiles(Path.Combine(Root, "stubs", "Server", "bin"), "Server.dll", SearchOption.AllDirectories)
-                    .OrderByDescending(File.GetLastWriteTimeUtc).First();
                 _serverData = Path.Combine(Path.GetTempPath(), "lims-server-" + Environment.ProcessId);
-                _server = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --DataDir \"{_serverData}\" --contentRoot \"{Path.Combine(Root, "stubs", "Server")}\"")
+                var project = Path.Combine(Root, "stubs", "Server");
+                _server = Process.Start(new ProcessStartInfo("dotnet", $"run --project \"{project}\" -- --DataDir \"{_serverData}\" --contentRoot \"{project}\"")
                 {
                     RedirectStandardOutput = true,
                     RedirectStandardError = true
                 });
+                _server.BeginOutputReadLine();
+                _server.BeginErrorReadLine();
                 AppDomain.CurrentDomain.ProcessExit += (s, e) => _server.Kill(true);
-                for (var i = 0; i < 100 && !CanConnect(); i++)
+                for (var i = 0; i < 300 && !CanConnect(); i++)
                     System.Threading.Thread.Sleep(300);
             }
         }
@@ -106,10 +120,8 @@ namespace LIMS.Tests
 
         private static string FindRoot()
         {
-            var dir = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(dir.FullName, "LIMS.sln")))
-                dir = dir.Parent;
-            return dir.FullName;
+            return typeof(AppTest).Assembly.GetCustomAttributes(typeof(System.Reflection.AssemblyMetadataAttribute), false)
+                .Cast<System.Reflection.AssemblyMetadataAttribute>().Single(a => a.Key == "RepoRoot").Value;
         }
     }
 }

@@ -1,0 +1,71 @@
+using System.IO;
+using Eldavel.Mobile;
+using Xunit;
+
+namespace LIMS.Tests
+{
+    public class SyncTests : AppTest
+    {
+        private long Count(string sql)
+        {
+            using var connection = new SQLite.SQLiteConnection(Path.Combine(Phone.DocumentsDir, "BzLocal.db"));
+            return connection.ExecuteScalar<long>(sql);
+        }
+
+        [Fact]
+        public void FirstSyncStoresTheSeededDataThenAClientIsChosen()
+        {
+            SignIn();
+
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM Org WHERE IsClient = 1"));
+            Assert.Equal(3, Count("SELECT COUNT(*) FROM Site"));
+            Assert.True(Count("SELECT COUNT(*) FROM AssetType") > 0 && Count("SELECT COUNT(*) FROM sys_MatrixType") > 0);
+
+            Assert.Equal("SelectOrgPopup", Phone.TopPageName);
+            Phone.Tap("Select");
+            Assert.Contains("Toast: " + string.Format(Constants.ALERT_SELECTANYLABORCLIENT, "Client"), Phone.Messages);
+            Assert.Equal("SelectOrgPopup", Phone.TopPageName);
+
+            Phone.Pick("Select Client", "Contoso Housing");
+            Phone.Tap("Select");
+            Assert.Equal("SamplesPage", Phone.TopPageName);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM Org WHERE IsSelected = 1 AND CompanyName = 'Contoso Housing'"));
+
+            // The menu offers the choice again, with the current client picked.
+            Phone.Do("menu");
+            Phone.Tap("Select Client");
+            Assert.Contains("Contoso Housing", Phone.Screen());
+        }
+
+        [Fact]
+        public void SyncNowUpdatesTheStatusAndTheSettingsOutliveARestart()
+        {
+            SignIn();
+            Phone.Pick("Select Client", "Northwind Estates");
+            Phone.Tap("Select");
+            Phone.Do("menu");
+            Phone.Tap("Synchronise");
+            Assert.True(Phone.Shows("Up to date"));
+
+            Phone.Tap("SYNC NOW");
+            Phone.Tap("Yes");
+            Phone.Wait();
+            // A download that brings the orgs again clears the choice, and the app asks anew.
+            if (Phone.TopPageName == "SelectOrgPopup")
+            {
+                Phone.Pick("Select Client", "Northwind Estates");
+                Phone.Tap("Select");
+            }
+            Assert.Equal("SyncPage", Phone.TopPageName);
+            Assert.True(Phone.Shows("Up to date"));
+
+            Phone.Tap("Sync Manually");
+            Phone.Tap("switch");
+            Restart();
+            Assert.Equal(0, Count("SELECT AutoSync FROM SyncSettings WHERE ID = 1"));
+            Phone.Do("menu");
+            Phone.Tap("Synchronise");
+            Assert.True(Phone.Shows("switch: on"));
+        }
+    }
+}
