@@ -1,5 +1,5 @@
-// Stand-in for the lab's server (LIMS REST API): its data. Seed rows come from seed.json and are
-// stamped at start; uploaded rows are kept in <DataDir>/store.json with their own stamps. All state is
+// Stand-in for the lab's server (LIMS REST API): its data. Seed rows come from seed.json and
+// predate every sync; uploaded rows are kept in <DataDir>/store.json with their own stamps. All state is
 // read and changed under one lock, and store.json is rewritten after each change.
 using System.Globalization;
 using System.Text.Json;
@@ -12,7 +12,8 @@ public sealed class Store
 
     readonly object gate = new();
     readonly Seed seed;
-    readonly DateTime seededAt = DateTime.Now;
+    // The seed stands for data the lab held before any phone synchronised, so a delta download never brings it again.
+    readonly DateTime seededAt = DateTime.MinValue;
     readonly string storePath;
     readonly StoreState state;
     readonly Dictionary<string, string> sessions = new(StringComparer.Ordinal); // token -> email

@@ -32,6 +32,29 @@ namespace LIMS.Tests
         }
 
         [Fact]
+        public void SignOutWithASubmittedJobAsksForASyncOrSyncsItFirst()
+        {
+            SignIn();
+            var coc = Flow.SubmittedJob(Phone);
+
+            Phone.Do("menu");
+            Phone.Tap("Synchronise");
+            Phone.Tap("Sync Manually");
+            Phone.Do("menu");
+            Phone.Tap("Sign Out");
+            Assert.True(Phone.Shows("Sync before sign out"), Phone.Screen());
+            Phone.Tap("OK");
+
+            Phone.Tap("Sync Automatically");
+            Phone.Do("menu");
+            Phone.Tap("Sign Out");
+            Phone.Wait();
+            Assert.Contains(coc, File.ReadAllText(Path.Combine(ServerData, "store.json")));
+            Assert.Contains("Toast: " + Constants.ALERT_SIGNEDOUT, Phone.Log);
+            Assert.Equal("LoginPage", Phone.TopPageName);
+        }
+
+        [Fact]
         public void SignOutWithNothingPendingForgetsTheUser()
         {
             SignInWithClient();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Eldavel.Mobile;
@@ -187,7 +188,7 @@ namespace LIMS.Tests
             Assert.Equal(count, Rows(phone).Count);
         }
 
-        /// <summary>Signs-in is done; selects the client, adds a building, a job and <paramref name="count"/> samples (ends on Select samples).</summary>
+        /// <summary>After sign-in: selects the client, adds a building, a job and <paramref name="count"/> samples (ends on Select samples).</summary>
         public static void JobWithSamples(Phone phone, int count)
         {
             SelectClient(phone);
@@ -195,8 +196,24 @@ namespace LIMS.Tests
             AddSamples(phone, Unique("JOB"), count);
         }
 
+        /// <summary>Signed in: a new building's job with one of two samples collected, then submitted;
+        /// returns the collected sample's CoC number.</summary>
+        public static string SubmittedJob(Phone phone)
+        {
+            JobWithSamples(phone, 2);
+            var row = Rows(phone)[0];
+            phone.Tap(row);
+            FillSample(phone, Unique("Asset"));
+            phone.Tap("Save");
+            BackTo(phone, "JobDetailsPage");
+            phone.Tap("Submit Job");
+            phone.Tap("Yes");
+            Assert.Equal("AddJobPage", phone.TopPageName);
+            return System.Text.RegularExpressions.Regex.Match(row, @"[A-Z]+-\d+-\d+").Value;
+        }
+
         /// <summary>The list rows on the screen (their text after "row N: ").</summary>
-        public static System.Collections.Generic.List<string> Rows(Phone phone) =>
+        public static List<string> Rows(Phone phone) =>
             phone.Items.Where(i => i.Kind == ItemKind.Row).Select(i => i.Text.Substring(i.Text.IndexOf(": ", StringComparison.Ordinal) + 2)).ToList();
 
         /// <summary>The n-th entry (from 0) whose hint is <paramref name="hint"/>.</summary>

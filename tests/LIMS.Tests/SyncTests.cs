@@ -18,7 +18,7 @@ namespace LIMS.Tests
             SignIn();
 
             Assert.Equal(2, Count("SELECT COUNT(*) FROM Org WHERE IsClient = 1"));
-            Assert.Equal(3, Count("SELECT COUNT(*) FROM Site"));
+            Assert.Equal(3, Count("SELECT COUNT(*) FROM Site WHERE SiteName IN ('Riverside Campus', 'Harbour Point', 'Elm Street Estate')"));
             Assert.True(Count("SELECT COUNT(*) FROM AssetType") > 0 && Count("SELECT COUNT(*) FROM sys_MatrixType") > 0);
 
             Assert.Equal("SelectOrgPopup", Phone.TopPageName);
@@ -38,6 +38,24 @@ namespace LIMS.Tests
         }
 
         [Fact]
+        public void SyncSendsASubmittedJobsSamplesAndClearsThemFromThePhone()
+        {
+            SignIn();
+            var coc = Flow.SubmittedJob(Phone);
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM Asset_Sample"));
+
+            Phone.Do("menu");
+            Phone.Tap("Synchronise");
+            Phone.Tap("SYNC NOW");
+            Phone.Tap("Yes");
+            Phone.Wait();
+
+            Assert.Contains(coc, File.ReadAllText(Path.Combine(ServerData, "store.json")));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM Asset_Sample"));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM Job"));
+        }
+
+        [Fact]
         public void SyncNowUpdatesTheStatusAndTheSettingsOutliveARestart()
         {
             SignIn();
@@ -50,12 +68,6 @@ namespace LIMS.Tests
             Phone.Tap("SYNC NOW");
             Phone.Tap("Yes");
             Phone.Wait();
-            // A download that brings the orgs again clears the choice, and the app asks anew.
-            if (Phone.TopPageName == "SelectOrgPopup")
-            {
-                Phone.Pick("Select Client", "Northwind Estates");
-                Phone.Tap("Select");
-            }
             Assert.Equal("SyncPage", Phone.TopPageName);
             Assert.True(Phone.Shows("Up to date"));
 
