@@ -11,15 +11,8 @@ namespace LIMS.Helpers
     {
         public void StartAct(ActivityList activity)
         {
-            switch (activity)
-            {
-                case ActivityList.Main:
-                    Application.Current.MainPage = new MainMasterDetailPage();
-                    break;
-                case ActivityList.Pop:
-                    Application.Current.MainPage.Navigation.PopAsync();
-                    break;
-            }
+            if (activity == ActivityList.Main)
+                Application.Current.MainPage = new MainMasterDetailPage();
         }
     }
 }

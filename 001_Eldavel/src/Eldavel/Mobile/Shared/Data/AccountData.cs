@@ -22,9 +22,12 @@ namespace Eldavel.Mobile.Shared.Data
             public string PEncrypted { get; set; }
         }
 
+        /// <summary>
+        /// Initialization loads the stored user at every start.
+        /// </summary>
         public static bool HasLocalUser()
         {
-            return GetLocalUser() != null;
+            return AppSettings.LocalUser != null;
         }
 
         /// <summary>
@@ -67,16 +70,6 @@ namespace Eldavel.Mobile.Shared.Data
             }
 
             AppSettings.LocalUser = user;
-        }
-
-        public static void ClearLocalUser()
-        {
-            using (var connection = new SQLiteConnection(AppSettings.DbPath))
-            {
-                connection.Execute("DELETE FROM LocalUser");
-            }
-
-            AppSettings.LocalUser = null;
         }
     }
 }
