@@ -69,6 +69,13 @@ namespace LIMS.Tests
             Assert.True(Phone.Shows(Constants.ERR_FUTUREDATE), Phone.Screen());
             Assert.False(Phone.Shows(Constants.VALIDATION_TEMPERATURE));
             Assert.Equal("SampleDetailsPage", Phone.TopPageName);
+
+            // A new asset may not take the name of the client's asset in another building.
+            Phone.Type("date: ", DateTime.Today.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture));
+            Phone.Do($"type {Flow.Entry(Phone, "Enter Asset", 1)} CAL-01");
+            Phone.Tap("Save");
+            Assert.True(Phone.Shows(Constants.MSG_ASSETALREADYEXIST), Phone.Screen());
+            Assert.Equal("SampleDetailsPage", Phone.TopPageName);
         }
 
         [Fact]

@@ -982,6 +982,13 @@ namespace LIMS.ViewModels
                 // A sample counts as a duplicate when it has the same analysis type and matrix
                 // type on the same day on one of the matching assets.
                 var selectedAsset = SampleData.SelectedAssetIds(new Asset() { BuildingId = _buildingId, AssetName = AssetName.Trim(), AssetTypeId = _assetTypeId, AreaName = AreaName.Trim(), SpaceName = SpaceName.Trim() }, LimsUtil.SelectedClientOrg).Select(x => x.PropInt);
+
+                // A typed name that matches no asset here must not repeat another asset's name.
+                if (!selectedAsset.Any() && SampleData.IsAssetExist(AssetName.Trim(), LimsUtil.SelectedClientOrg))
+                {
+                    validation = false;
+                    errorMessage.AppendLine(Constants.MSG_ASSETALREADYEXIST);
+                }
                 var dateOfSample = dateTimeSample.ToDateTimeString(Constants.FORMAT_DATETIMESYNC);
                 var existingSampleId = SampleData.CheckExistingSampleData(_analysisTypeId, MatrixTypeId, dateOfSample, string.Join(',', selectedAsset));
                 if (existingSampleId != 0 && existingSampleId != _sampleId)
