@@ -1,4 +1,5 @@
 using System.Linq;
+using Eldavel.Mobile.Data;
 using Eldavel.Mobile.Shared.Encryption;
 using Eldavel.Mobile.Shared.Models;
 
@@ -36,38 +37,32 @@ namespace Eldavel.Mobile.Shared.Data
         /// </summary>
         public static UserAccount GetLocalUser()
         {
-            using (var connection = new SQLiteConnection(AppSettings.DbPath))
+            var row = DataService.ExecuteQuery<LocalUserRow>("SELECT * FROM LocalUser")?.FirstOrDefault();
+            AppSettings.LocalUser = row == null ? null : new UserAccount
             {
-                var row = connection.Query<LocalUserRow>("SELECT * FROM LocalUser").FirstOrDefault();
-                AppSettings.LocalUser = row == null ? null : new UserAccount
-                {
-                    PersonID = row.PersonID,
-                    OrgID = row.OrgID,
-                    FullName = row.FullName,
-                    Username = row.Username,
-                    Email = row.Email,
-                    Password = new Encryptor().Decrypt(row.PEncrypted, AppSettings.SaltKey)
-                };
-            }
+                PersonID = row.PersonID,
+                OrgID = row.OrgID,
+                FullName = row.FullName,
+                Username = row.Username,
+                Email = row.Email,
+                Password = new Encryptor().Decrypt(row.PEncrypted, AppSettings.SaltKey)
+            };
 
             return AppSettings.LocalUser;
         }
 
         public static void SetLocalUser(UserLoginAccount user)
         {
-            using (var connection = new SQLiteConnection(AppSettings.DbPath))
+            DataService.ExecuteNonQuery("DELETE FROM LocalUser");
+            DataService.ExecuteInsert(new LocalUserRow
             {
-                connection.Execute("DELETE FROM LocalUser");
-                connection.Insert(new LocalUserRow
-                {
-                    PersonID = user.PersonID,
-                    OrgID = user.OrgID,
-                    FullName = user.FullName,
-                    Username = user.Username,
-                    Email = user.Email,
-                    PEncrypted = user.PEncrypted
-                });
-            }
+                PersonID = user.PersonID,
+                OrgID = user.OrgID,
+                FullName = user.FullName,
+                Username = user.Username,
+                Email = user.Email,
+                PEncrypted = user.PEncrypted
+            });
 
             AppSettings.LocalUser = user;
         }

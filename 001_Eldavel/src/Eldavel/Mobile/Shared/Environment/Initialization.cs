@@ -45,7 +45,6 @@ namespace Eldavel.Mobile.Shared.Environment
             // SyncService builds its timer from these settings the first time it is used.
             AppSettings.SyncSettings = SyncSettingData.SyncSettings;
             AppSettings.SyncSettings.DeviceNetwork = new NetworkStatus();
-            AppSettings.SyncSettings.SyncApiService = syncTaskService;
 
             AccountData.GetLocalUser();
         }
@@ -79,10 +78,9 @@ namespace Eldavel.Mobile.Shared.Environment
                 script = reader.ReadToEnd();
             }
 
-            var statements = script.Split('\n')
-                .Where(line => !line.TrimStart().StartsWith("--"))
-                .Aggregate(string.Empty, (all, line) => all + line + "\n")
-                .Split(new[] { ";\n" }, StringSplitOptions.RemoveEmptyEntries)
+            // The script holds no ';' inside a value, so its statements split on ';'.
+            var statements = string.Join("\n", script.Split('\n').Where(line => !line.TrimStart().StartsWith("--")))
+                .Split(';')
                 .Where(statement => !string.IsNullOrWhiteSpace(statement));
 
             using (var connection = new SQLiteConnection(AppSettings.DbPath))
