@@ -58,6 +58,7 @@ namespace LIMS.Tests
         public void SignOutWithNothingPendingForgetsTheUser()
         {
             SignInWithClient();
+            Restart();
             Phone.Do("menu");
             Phone.Tap("Sign Out");
             Phone.Wait();

@@ -3,12 +3,13 @@ using Eldavel.Mobile.Shared.Network;
 
 namespace Eldavel.Mobile.Shared.Sync
 {
+    // UpToDate comes first: a sync service that has not synchronised yet reads as up to date.
     public enum SyncStatus
     {
+        UpToDate,
         NotAllowed,
         Uploading,
         Downloading,
-        UpToDate,
         CannotConnect,
         Error,
         Successful
