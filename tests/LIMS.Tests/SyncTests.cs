@@ -56,6 +56,26 @@ namespace LIMS.Tests
         }
 
         [Fact]
+        public void SyncNamesASubmittedSampleWhoseCocNumberTheServerAlreadyHolds()
+        {
+            const string held = "SS-0101249300-01"; // stubs/Server/seed.json, serverSamples
+            SignIn();
+            var coc = Flow.SubmittedJob(Phone);
+            using (var connection = new SQLite.SQLiteConnection(Path.Combine(Phone.DocumentsDir, "BzLocal.db")))
+            {
+                Assert.Equal(1, connection.Execute("UPDATE Asset_Sample SET CocNo = ? WHERE CocNo = ?", held, coc));
+            }
+
+            Phone.Do("menu");
+            Phone.Tap("Synchronise");
+            Phone.Tap("SYNC NOW");
+            Phone.Tap("Yes");
+            Phone.Wait();
+
+            Assert.True(Phone.Shows("Duplicate Sample") && Phone.Shows(held), Phone.Screen());
+        }
+
+        [Fact]
         public void SyncNowUpdatesTheStatusAndTheSettingsOutliveARestart()
         {
             SignIn();
