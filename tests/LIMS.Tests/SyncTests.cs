@@ -6,9 +6,11 @@ namespace LIMS.Tests
 {
     public class SyncTests : AppTest
     {
+        private SQLite.SQLiteConnection Database() => new SQLite.SQLiteConnection(Path.Combine(Phone.DocumentsDir, "BzLocal.db"));
+
         private long Count(string sql)
         {
-            using var connection = new SQLite.SQLiteConnection(Path.Combine(Phone.DocumentsDir, "BzLocal.db"));
+            using var connection = Database();
             return connection.ExecuteScalar<long>(sql);
         }
 
@@ -61,7 +63,7 @@ namespace LIMS.Tests
             const string held = "SS-0101249300-01"; // stubs/Server/seed.json, serverSamples
             SignIn();
             var coc = Flow.SubmittedJob(Phone);
-            using (var connection = new SQLite.SQLiteConnection(Path.Combine(Phone.DocumentsDir, "BzLocal.db")))
+            using (var connection = Database())
             {
                 Assert.Equal(1, connection.Execute("UPDATE Asset_Sample SET CocNo = ? WHERE CocNo = ?", held, coc));
             }
