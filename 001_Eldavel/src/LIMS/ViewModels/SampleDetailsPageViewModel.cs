@@ -899,8 +899,9 @@ namespace LIMS.ViewModels
                 AreaName = AreaName.Trim(),
                 SpaceName = SpaceName.Trim(),
             }, _sampleId, 1);
+            // The analysis type is already stored: EditData reads it and OnAnalysisTypeSelected
+            // writes a new one at once.
             SampleData.UpdateSamplesDateAndTimeById(_sampleId, SampleDate.Date.Add(SampleTime).ToDateTimeString(Constants.FORMAT_DATETIMESYNC), Temperature.ConvertDecimal(), 1);
-            SampleData.UpdateSampleAnalysisTypeById(_analysisTypeId, _sampleId, 1);
             return true;
         }
 
