@@ -58,6 +58,26 @@ namespace LIMS.Tests
         }
 
         [Fact]
+        public void SyncKeepsAJobStillInProgress()
+        {
+            SignIn();
+            Flow.SubmittedJob(Phone);
+            Phone.Tap(Flow.AddBuilding(Phone));
+            Flow.AddSamples(Phone, Flow.Unique("JOB"), 2);
+            Flow.BackTo(Phone, "AddJobPage");
+
+            Phone.Do("menu");
+            Phone.Tap("Synchronise");
+            Phone.Tap("SYNC NOW");
+            Phone.Tap("Yes");
+            Phone.Wait();
+
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM Job WHERE IsSaved = 0"));
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM Asset_Sample"));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM Job WHERE IsSaved = 1"));
+        }
+
+        [Fact]
         public void SyncNamesASubmittedSampleWhoseCocNumberTheServerAlreadyHolds()
         {
             const string held = "SS-0101249300-01"; // stubs/Server/seed.json, serverSamples

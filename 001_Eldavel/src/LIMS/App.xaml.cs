@@ -33,9 +33,10 @@ namespace LIMS
             }
             catch (Exception ex)
             {
-                // Startup exceptions are logged and not rethrown, so constructing App always
-                // completes.
+                // Startup exceptions are logged and not rethrown; the login page is shown instead so
+                // the app does not open on a blank screen.
                 Logger.LogException(nameof(App), nameof(App), ex.Message, ex, ex.StackTrace);
+                Application.Current.MainPage = new LoginPage();
             }
         }
 

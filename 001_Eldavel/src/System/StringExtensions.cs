@@ -35,9 +35,9 @@ namespace System
 
         public static string JoinWithSeperator(this string original, string seperator, string join)
         {
-            // Adds the separator only when there is something to join, so no trailing ", "
+            // Adds the separator only between two non-empty parts, so no leading or trailing ", "
             // appears.
-            if (!join.IsNullOrEmpty()) original = original + seperator + join;
+            if (!join.IsNullOrEmpty()) original = original.IsNullOrEmpty() ? join : original + seperator + join;
             return original;
         }
 

@@ -17,7 +17,7 @@ namespace LIMS.CustomClasses
         /// Zero by default when no size is set.
         /// </summary>
         public static readonly BindableProperty PickerSizeProperty =
-        BindableProperty.Create("PickerSize", typeof(int), typeof(CustomDatePicker), 0, BindingMode.OneWay);
+        BindableProperty.Create("PickerSize", typeof(int), typeof(CustomPicker), 0, BindingMode.OneWay);
 
         public string PickerImage
         {

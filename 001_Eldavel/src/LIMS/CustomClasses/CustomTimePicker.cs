@@ -17,7 +17,7 @@ namespace LIMS.CustomClasses
         /// Zero by default when no size is set.
         /// </summary>
         public static readonly BindableProperty TimePickerSizeProperty =
-        BindableProperty.Create("TimePickerSize", typeof(int), typeof(CustomDatePicker), 0, BindingMode.OneWay);
+        BindableProperty.Create("TimePickerSize", typeof(int), typeof(CustomTimePicker), 0, BindingMode.OneWay);
 
         public string TimePickerImage
         {

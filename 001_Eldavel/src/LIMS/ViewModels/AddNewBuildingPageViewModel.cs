@@ -289,12 +289,12 @@ namespace LIMS.ViewModels
             SelectedBuilding = new Building();
             Client = LimsUtil.IsClientLogged ? "Client Name" : "Lab";
             Organisations = new ObservableCollection<Organisation>(LimsUtil.Orgs);
-            // If the stored org id matches no organisation, SelectedOrg is null and the next line
-            // throws. Nothing catches that here, so the constructor itself fails.
+            // If the stored org id matches no organisation, SelectedOrg is null and the names stay
+            // empty; Validation then reports the missing organisation on save.
             SelectedOrg = Organisations.FirstOrDefault(x => x.OrgID == LimsUtil.SelectedOrg);                        
-            CompanyName = SelectedOrg.CompanyName;
+            CompanyName = SelectedOrg?.CompanyName;
             ClientTitle = LimsUtil.IsClientLogged ? "Client Name" : "Lab";
-            ClientName = SelectedOrg.CompanyName;
+            ClientName = SelectedOrg?.CompanyName;
         }
 
         /// <summary>

@@ -280,9 +280,9 @@ namespace LIMS.ViewModels
 
             if (text != "")
             {
-                // Accepts 0 through 20 minus the existing count; text that is not a number throws
-                // from Convert.ToInt32.
-                if (Convert.ToInt32(text) > 20 - SampleLength || Convert.ToInt32(text) < 0)
+                // Accepts 0 through 20 minus the existing count; text that is not a whole number,
+                // such as "-" or ".", also reverts.
+                if (!int.TryParse(text, out var count) || count > 20 - SampleLength || count < 0)
                 {
                     SampleCount = _number;
                 }

@@ -83,7 +83,7 @@ namespace LIMS.ViewModels
 
         }
 
-        private void OnMainMenuCommand(object obj)
+        private async void OnMainMenuCommand(object obj)
         {
             try
             {
@@ -100,9 +100,9 @@ namespace LIMS.ViewModels
                         OnSelectClient();
                         break;
                     case 3:
-                        // The task is not awaited, so an exception from the export is not caught
-                        // by the handler around it.
-                        OnExportDbClickAsync();
+                        // The task is awaited, so an exception from the export is caught and
+                        // logged by the handler around it.
+                        await OnExportDbClickAsync();
                         break;
                 }
             }

@@ -91,7 +91,7 @@ namespace LIMS.ViewModels
                 SearchText = obj?.ConvertToString().ToLowerInvariant();
                 SearchChange(SearchText);
             }
-            catch (Exception ex) { }
+            catch (Exception ex) { Logger.LogException(nameof(MatrixTypePageViewModel), nameof(OnSearch), ex.Message, ex, ex.StackTrace); }
         }
 
         public void SearchChange(string searchText)
@@ -126,7 +126,7 @@ namespace LIMS.ViewModels
                 // EditData never ran.
                 JobDetailsPageViewModel.LoadDataAction?.Invoke(BuildingId);
             }
-            catch (Exception ex) { }
+            catch (Exception ex) { Logger.LogException(nameof(MatrixTypePageViewModel), nameof(Back), ex.Message, ex, ex.StackTrace); }
         }
     }
 }

@@ -38,7 +38,7 @@ namespace Eldavel.Mobile.Data
                 // HandleException returns true only after attempting a known schema repair. In
                 // that case the same insert runs once more.
                 if (HandleException(exception))
-                    ExecuteInsert(insertObj);
+                    return ExecuteInsert(insertObj);
             }
 
             return 0;
@@ -121,7 +121,7 @@ namespace Eldavel.Mobile.Data
 
             using (SQLiteConnection connection = new SQLiteConnection(Shared.AppSettings.DbPath))
             {
-                connection.Delete(deleteObj);
+                connection.Delete<T>(deleteObj);
                 connection.Commit();
             }
         }
@@ -160,7 +160,7 @@ namespace Eldavel.Mobile.Data
                 try
                 {
                     if (HandleException(exception))
-                        ExecuteQuery<T>(query);
+                        return ExecuteQuery<T>(query);
                 }
                 catch(Exception x)
                 {
@@ -203,7 +203,7 @@ namespace Eldavel.Mobile.Data
                 try
                 {
                     if (HandleException(exception))
-                        ExecuteScalar<T>(query);
+                        return ExecuteScalar<T>(query);
                 }
                 catch (Exception x)
                 {
@@ -275,12 +275,12 @@ namespace Eldavel.Mobile.Data
 
                     try
                     {
-                        // A failure here is swallowed, and true is still returned, so the caller
-                        // retries either way. The inner ExecuteNonQuery routes its own errors
-                        // through this handler with a different message.
-                        ExecuteNonQuery("CREATE TABLE Map_Task_Photo (TaskPhotoId INTEGER PRIMARY KEY UNIQUE,PhotoId INTEGER, TaskId INTEGER, EntityId INTEGER);");
+                        // The repair runs on its own connection, so a failure reaches the catch and
+                        // the caller does not rerun an operation that would fail the same way again.
+                        using (SQLiteConnection connection = new SQLiteConnection(Shared.AppSettings.DbPath))
+                            connection.Execute("CREATE TABLE Map_Task_Photo (TaskPhotoId INTEGER PRIMARY KEY UNIQUE,PhotoId INTEGER, TaskId INTEGER, EntityId INTEGER);");
                     }
-                    catch {  }
+                    catch { return false; }
 
                     return true; // retry method
                 }
@@ -289,9 +289,10 @@ namespace Eldavel.Mobile.Data
                     // handle recreating the table here.
                     try
                     {
-                        ExecuteNonQuery("CREATE TABLE Map_Task_Note (TaskNoteId INTEGER PRIMARY KEY UNIQUE, NoteId INTEGER, TaskId INTEGER, EntityId INTEGER);");
+                        using (SQLiteConnection connection = new SQLiteConnection(Shared.AppSettings.DbPath))
+                            connection.Execute("CREATE TABLE Map_Task_Note (TaskNoteId INTEGER PRIMARY KEY UNIQUE, NoteId INTEGER, TaskId INTEGER, EntityId INTEGER);");
                     }
-                    catch { }
+                    catch { return false; }
 
                     return true; // retry method
                 }
@@ -301,9 +302,10 @@ namespace Eldavel.Mobile.Data
                     {
                         // NOT NULL with DEFAULT (0) lets existing Asset rows take 0, so adding the
                         // column succeeds on a populated table.
-                        ExecuteNonQuery("ALTER TABLE Asset ADD IsAssetExist BIT NOT NULL DEFAULT (0)");
+                        using (SQLiteConnection connection = new SQLiteConnection(Shared.AppSettings.DbPath))
+                            connection.Execute("ALTER TABLE Asset ADD IsAssetExist BIT NOT NULL DEFAULT (0)");
                     }
-                    catch { }
+                    catch { return false; }
 
                     return true;
                 }
@@ -311,19 +313,19 @@ namespace Eldavel.Mobile.Data
                 {
                     try
                     {
-                        ExecuteNonQuery("ALTER TABLE Asset ADD IsAssetComplete BIT NOT NULL DEFAULT (0)");
+                        using (SQLiteConnection connection = new SQLiteConnection(Shared.AppSettings.DbPath))
+                            connection.Execute("ALTER TABLE Asset ADD IsAssetComplete BIT NOT NULL DEFAULT (0)");
                     }
-                    catch { }
+                    catch { return false; }
 
                     return true;
                 }
 
+                Logger.LogException(string.Empty, string.Empty, ex.Message, ex, ex.StackTrace);
                 return false; // it doesn't count.
             }
             catch (Exception x)
             {
-                // Only failures inside this handler itself are logged. Unrecognised messages
-                // return false without logging.
                 Logger.LogException(string.Empty, string.Empty, x.Message, x, x.StackTrace);
                 return false; 
             }

@@ -183,7 +183,7 @@ namespace Eldavel.Mobile.Data
                         DataService.ExecuteNonQuery($@"DELETE FROM Map_TaskObservation WHERE TaskID IN (" + attempt.Tag + ");");
                         DataService.ExecuteNonQuery($@"DELETE FROM Task WHERE TaskID IN (" + attempt.Tag + ");");
 
-                        foreach (int taskEntityId in taskEntityIds?.Select(x => x.PropInt)?.ToArray())
+                        foreach (int taskEntityId in taskEntityIds?.Select(x => x.PropInt)?.ToArray() ?? new int[0])
                         {
                             MapEntity me = DataService.ExecuteQuery<MapEntity>($@"Select EntityID, BuildingID, AssetID, EntityType FROM Map_Entity WHERE EntityID = {taskEntityId}")?.FirstOrDefault();
                             if (me != null)
@@ -233,8 +233,6 @@ namespace Eldavel.Mobile.Data
 
             if (item.Task != null)
             {
-                DataService.ExecuteNonQuery($@"DELETE FROM Entity_Photo WHERE EntityID = 1 AND TaskID = 1");
-                DataService.ExecuteNonQuery($@"DELETE FROM Entity_Note WHERE EntityID = 1 AND TaskID = 1");
                 DataService.ExecuteNonQuery($@"DELETE FROM Map_Task_Photo WHERE TaskId = {item.Task.TaskID} AND EntityId = {item.Task.Asset.EntityID}");
                 DataService.ExecuteNonQuery($@"DELETE FROM Map_Task_Note WHERE TaskId = {item.Task.TaskID} AND EntityId = {item.Task.Asset.EntityID}");
 
@@ -258,6 +256,10 @@ namespace Eldavel.Mobile.Data
                     DataService.ExecuteNonQuery($@"DELETE FROM Map_TaskObservation WHERE TaskID = {linkedTask.TaskID} ");
                     DataService.ExecuteNonQuery($@"DELETE FROM Task WHERE TaskID = {linkedTask.TaskID};");
                 }
+
+                // Homeless photos and notes are removed only once no task maps them any more, so those of tasks not yet uploaded stay
+                DataService.ExecuteNonQuery($@"DELETE FROM Entity_Photo WHERE EntityID = 1 AND TaskID = 1 AND PhotoID NOT IN (SELECT PhotoId FROM Map_Task_Photo)");
+                DataService.ExecuteNonQuery($@"DELETE FROM Entity_Note WHERE EntityID = 1 AND TaskID = 1 AND NoteID NOT IN (SELECT NoteId FROM Map_Task_Note)");
 
                 int count = DataService.ExecuteScalar<int>($@"SELECT COUNT(*) FROM Task WHERE EntityID = {item.Task.EntityID}");
                 if (count == 0)
@@ -298,8 +300,11 @@ namespace Eldavel.Mobile.Data
         {
             if (item.Task != null)
             {
+                // Files of homeless photos still mapped to a task not yet uploaded are kept
+                var keptPhotos = DataService.ExecuteQuery<UploadEntityPhoto>("SELECT ImageFileName AS ImageName FROM Entity_Photo WHERE EntityID = 1 AND TaskID = 1")?.Select(x => x.ImageName).ToList() ?? new List<string>();
                 foreach (UploadEntityPhoto photo in item.Task.Asset.Photos)
                 { 
+                    if (keptPhotos.Contains(photo.ImageName)) continue;
                     try { File.Delete(Path.Combine(AppSettings.PicturesPath, photo.ImageName)); } catch { }
                 }
             }
@@ -409,8 +414,8 @@ namespace Eldavel.Mobile.Data
                 var assetSamples = DataService.ExecuteQuery<SamplesTaken>($@"SELECT SampleID, AssetID, AnalysisTypeID, DateOfSample, SampleResultID, DateOfResult, MatrixTypeId, Temperature FROM Asset_Sample WHERE AssetID = {task.AssetID}");
 
                 //Homeless photos
-                photos.AddRange(FormatePhoto(task.TaskID, task.EntityID));
-                notes.AddRange(FormateNote(task.TaskID, task.EntityID));
+                photos.AddRange(FormatePhoto(taskIDs, task.EntityID));
+                notes.AddRange(FormateNote(taskIDs, task.EntityID));
 
                 asset.Photos = photos.Any() ? photos.ToArray() : new UploadEntityPhoto[0];
                 asset.Notes = notes.Any() ? notes.ToArray() : new UploadEntityNote[0];
@@ -452,14 +457,14 @@ namespace Eldavel.Mobile.Data
             return returnItems;
         }
 
-        private static List<UploadEntityPhoto> FormatePhoto(int taskId, int entityId)
+        private static List<UploadEntityPhoto> FormatePhoto(string taskId, int entityId)
         {
-            return DataService.ExecuteQuery<UploadEntityPhoto>($@"SELECT ImageFileName AS ImageName, ImageExtension AS ImageType , Timestamp AS TimeStamp ,Null  AS ImageContent FROM Entity_Photo p JOIN Map_Task_Photo tp ON tp.PhotoId = p.PhotoID AND p.EntityID = 1 AND p.TaskID = 1 WHERE tp.TaskId in ({taskId}) AND tp.EntityId = {entityId}") ?? new List<UploadEntityPhoto>();
+            return DataService.ExecuteQuery<UploadEntityPhoto>($@"SELECT DISTINCT ImageFileName AS ImageName, ImageExtension AS ImageType , Timestamp AS TimeStamp ,Null  AS ImageContent FROM Entity_Photo p JOIN Map_Task_Photo tp ON tp.PhotoId = p.PhotoID AND p.EntityID = 1 AND p.TaskID = 1 WHERE tp.TaskId in ({taskId}) AND tp.EntityId = {entityId}") ?? new List<UploadEntityPhoto>();
         }
 
-        private static List<UploadEntityNote> FormateNote(int taskId, int entityId)
+        private static List<UploadEntityNote> FormateNote(string taskId, int entityId)
         {
-            return DataService.ExecuteQuery<UploadEntityNote>($@"SELECT n.NoteID, tn.EntityID, Note, Timestamp FROM Entity_Note n JOIN Map_Task_Note tn ON tn.NoteId = n.NoteID AND n.EntityID = 1 AND n.TaskID = 1 WHERE tn.TaskId in ({taskId}) AND tn.EntityId = {entityId}") ?? new List<UploadEntityNote>();
+            return DataService.ExecuteQuery<UploadEntityNote>($@"SELECT DISTINCT n.NoteID, tn.EntityID, Note, Timestamp FROM Entity_Note n JOIN Map_Task_Note tn ON tn.NoteId = n.NoteID AND n.EntityID = 1 AND n.TaskID = 1 WHERE tn.TaskId in ({taskId}) AND tn.EntityId = {entityId}") ?? new List<UploadEntityNote>();
         }
 
         private static void FormateSignature(List<Signatures> signatures)

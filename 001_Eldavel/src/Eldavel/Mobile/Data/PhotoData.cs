@@ -26,12 +26,13 @@ namespace Eldavel.Mobile.Data
                 // An existing row with the same file name is reused, so inserting the same file
                 // twice never adds a second row; zero means no match.
                 var existingPhotoId = PhotoCheckAvailability(photo.ImageFileName);
-                // The existing PhotoID is written into EntityID of the update object, while the
-                // object passed in is not changed.
+                // The update object carries the existing PhotoID as its key, while the object
+                // passed in is not changed.
                 if (existingPhotoId != 0)
                     DataService.ExecuteUpdate<EntityPhoto>(new EntityPhoto()
                     {
-                        EntityID = existingPhotoId,
+                        PhotoID = existingPhotoId,
+                        EntityID = photo.EntityID,
                         ImageFileName = photo.ImageFileName,
                         ImageExtension = photo.ImageExtension,
                         Timestamp = photo.Timestamp,
@@ -52,13 +53,14 @@ namespace Eldavel.Mobile.Data
         {
             try
             {
-                // TaskID is not copied here, so the update object carries its default TaskID.
                 DataService.ExecuteUpdate<EntityPhoto>(new EntityPhoto()
                 {
+                    PhotoID = photo.PhotoID,
                     EntityID = photo.EntityID,
                     ImageFileName = photo.ImageFileName,
                     ImageExtension = photo.ImageExtension,
-                    Timestamp = photo.Timestamp
+                    Timestamp = photo.Timestamp,
+                    TaskID = photo.TaskID
                 });
                 return true;
             }

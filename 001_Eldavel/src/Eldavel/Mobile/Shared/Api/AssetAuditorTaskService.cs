@@ -61,7 +61,7 @@ namespace Eldavel.Mobile.Shared.Api
         {
             try
             {
-                byte[] buffer = Encoding.ASCII.GetBytes(string.Format(WEB_REPORTJSONPARAM, data));
+                byte[] buffer = Encoding.ASCII.GetBytes(string.Format(WEB_REPORTJSONPARAM, WebUtility.UrlEncode(data)));
                 //Initialize the Web Request.
                 var webRequest = (HttpWebRequest)WebRequest.Create(AppSettings.FileViewerUrl + WEB_REPORTASSETAUDITORURL);
                 webRequest.Method = Constants.WEB_REPORTMETHOD;

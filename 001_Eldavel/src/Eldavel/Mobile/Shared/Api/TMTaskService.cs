@@ -55,14 +55,14 @@ namespace Eldavel.Mobile.Shared.Api
             return (await RESTService.CallAsync<bool>(RequestType.POST, WEBMETHOD_SENDCOMPLETED, requestContent));
         }
         /// <summary>
-        /// Posts "report=&lt;data&gt;" as ASCII to the file viewer page and returns the response
+        /// Posts "report=&lt;data&gt;", with data URL-encoded, to the file viewer page and returns the response
         /// body as a string. Any exception yields null, so callers must treat null as failure.
         /// </summary>
         public string GetReportViewAsync(string data)
         {
             try
             {
-                var bytedata = Encoding.ASCII.GetBytes(string.Format(WEB_REPORTJSONPARAM, data));
+                var bytedata = Encoding.ASCII.GetBytes(string.Format(WEB_REPORTJSONPARAM, WebUtility.UrlEncode(data)));
                 var request = (HttpWebRequest)WebRequest.Create(AppSettings.FileViewerUrl + WEB_REPORTASSETAUDITORURL);
 
                 request.Method = Constants.WEB_REPORTMETHOD;
@@ -73,9 +73,11 @@ namespace Eldavel.Mobile.Shared.Api
                     stream.Write(bytedata, 0, bytedata.Length);
                 }
 
-                var response = (HttpWebResponse)request.GetResponse();
-
-                return new StreamReader(response.GetResponseStream()).ReadToEnd();
+                using (var response = (HttpWebResponse)request.GetResponse())
+                using (var reader = new StreamReader(response.GetResponseStream()))
+                {
+                    return reader.ReadToEnd();
+                }
             }
             catch (Exception ex)
             {

@@ -36,8 +36,8 @@ namespace Eldavel.Mobile.Shared.Logging
         #endregion Fields
 
         /// <summary>
-        /// The flags are computed once, here, from the default level; assigning LogLevel later does
-        /// not recompute them.
+        /// The flags are computed here from the default level, and again whenever LogLevel is
+        /// assigned.
         /// </summary>
         static Logger() => SetLogLevels();
 
@@ -46,12 +46,13 @@ namespace Eldavel.Mobile.Shared.Logging
         private static void SetLogLevels()
         {
             // None acts as "log everything" for Fatal down to Debug, while Trace is enabled only
-            // by Trace itself. For example, Info enables Fatal, Error and Info.
-            IsFatalLogAllowed = _loggingLevel == LogLevel.None || _loggingLevel == LogLevel.Debug || _loggingLevel == LogLevel.Warn || _loggingLevel == LogLevel.Info || _loggingLevel == LogLevel.Error || _loggingLevel == LogLevel.Fatal;
-            IsErrorLogAllowed = _loggingLevel == LogLevel.None || _loggingLevel == LogLevel.Debug || _loggingLevel == LogLevel.Warn || _loggingLevel == LogLevel.Info || _loggingLevel == LogLevel.Error;
-            IsInfoLogAllowed = _loggingLevel == LogLevel.None || _loggingLevel == LogLevel.Debug || _loggingLevel == LogLevel.Warn || _loggingLevel == LogLevel.Info;
-            IsWarnLogAllowed = _loggingLevel == LogLevel.None || _loggingLevel == LogLevel.Debug || _loggingLevel == LogLevel.Warn;
-            IsDebugLogAllowed = _loggingLevel == LogLevel.None || _loggingLevel == LogLevel.Debug;
+            // by Trace itself, which also enables every other level. For example, Info enables
+            // Fatal, Error, Warn and Info.
+            IsFatalLogAllowed = _loggingLevel == LogLevel.None || _loggingLevel == LogLevel.Trace || _loggingLevel == LogLevel.Debug || _loggingLevel == LogLevel.Warn || _loggingLevel == LogLevel.Info || _loggingLevel == LogLevel.Error || _loggingLevel == LogLevel.Fatal;
+            IsErrorLogAllowed = _loggingLevel == LogLevel.None || _loggingLevel == LogLevel.Trace || _loggingLevel == LogLevel.Debug || _loggingLevel == LogLevel.Warn || _loggingLevel == LogLevel.Info || _loggingLevel == LogLevel.Error;
+            IsInfoLogAllowed = _loggingLevel == LogLevel.None || _loggingLevel == LogLevel.Trace || _loggingLevel == LogLevel.Debug || _loggingLevel == LogLevel.Info;
+            IsWarnLogAllowed = _loggingLevel == LogLevel.None || _loggingLevel == LogLevel.Trace || _loggingLevel == LogLevel.Debug || _loggingLevel == LogLevel.Info || _loggingLevel == LogLevel.Warn;
+            IsDebugLogAllowed = _loggingLevel == LogLevel.None || _loggingLevel == LogLevel.Trace || _loggingLevel == LogLevel.Debug;
             IsTraceLogAllowed = _loggingLevel == LogLevel.Trace;
         }
 
@@ -60,12 +61,12 @@ namespace Eldavel.Mobile.Shared.Logging
         #region Public Methods
 
         /// <summary>
-        /// The setter stores the value only; the Is*LogAllowed flags stay unchanged.
+        /// The setter stores the value and recomputes the Is*LogAllowed flags.
         /// </summary>
         public static LogLevel LogLevel
         {
             get => _loggingLevel;
-            set => _loggingLevel = value;
+            set { _loggingLevel = value; SetLogLevels(); }
         }
 
         public static void LogError(string className, string methodName, string message, params object[] args)

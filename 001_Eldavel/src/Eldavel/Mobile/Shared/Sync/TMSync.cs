@@ -115,7 +115,7 @@ namespace Eldavel.Mobile.Shared.Sync
                     // handle Results
                     if (response.Success || response.ErrorCode == RESULT_NOPERMISSION || response.ErrorCode == RESULT_ALREADYCOMPLETE || response.ErrorCode == RESULT_DUPLICATE)
                     {
-                        if (!(currentItemId.HasValue && currentItemId.ToInt32() == item?.Task?.AssetID))
+                        if (!(currentItemId.HasValue && (item?.Task?.TaskID == currentItemId || (item?.Task?.AssociatedTasks?.Any(x => x.TaskID == currentItemId) ?? false))))
                         {
                             Logger.LogInfo(CLASSNAME, nameof(UploadSync), "Data uploaded successfully, clearing local data");
                             Logger.MessageTaskLogger(LogLevel.Info, CLASSNAME, nameof(UploadSync), item?.Task?.TaskID ?? 0, "ErrorCode : " + response.ErrorCode + "_" + item.ToJson());
@@ -154,7 +154,8 @@ namespace Eldavel.Mobile.Shared.Sync
             if (currentTaskId.HasValue)
             {
                 int selectedIndex = Array.IndexOf(taskIds, currentTaskId.ToInt32());
-                taskIds.RemoveAt(selectedIndex);
+                if (selectedIndex >= 0)
+                    taskIds = taskIds.RemoveAt(selectedIndex);
             }
 
             foreach (int taskId in taskIds)

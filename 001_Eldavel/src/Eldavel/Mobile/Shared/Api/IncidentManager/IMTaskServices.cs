@@ -54,11 +54,11 @@ namespace Eldavel.Mobile.Shared.Api.IncidentManager
 
         /// <summary>
         /// Synchronous despite the name: blocks on the request and the response read. The report
-        /// text is not URL-encoded, and non-ASCII characters become '?' under ASCII encoding.
+        /// text is URL-encoded (UTF-8), so the form body is plain ASCII.
         /// </summary>
         public string GetReportViewAsync(string data)
         {
-            byte[] byteArray = Encoding.ASCII.GetBytes(string.Format(WEB_REPORTJSONPARAM, data));
+            byte[] byteArray = Encoding.ASCII.GetBytes(string.Format(WEB_REPORTJSONPARAM, WebUtility.UrlEncode(data)));
             HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(AppSettings.FileViewerUrl + WEB_REPORTASSETAUDITORURL);
             webRequest.Method = Constants.WEB_REPORTMETHOD;
             webRequest.ContentType = Constants.WEB_REPORTCONTENTTYPE;

@@ -108,17 +108,18 @@ namespace Eldavel.Mobile.Shared.Data.LIMS
                         $"SELECT b.BuildingId, BuildingName, b.SiteId, b.OrgId, b.Address " +
                         $"FROM Building b " +
                         $"INNER JOIN Job j ON b.BuildingId = j.BuildingId " +
-                        $"WHERE b.SiteId = {site.SiteId} AND j.IsSaved = 1") ?? new List<UploadBuilding>();
+                        $"WHERE b.SiteId = {site.SiteId} AND j.IsSaved = 1 " +
+                        $"GROUP BY b.BuildingId, BuildingName, b.SiteId, b.OrgId") ?? new List<UploadBuilding>();
 
                 foreach (UploadBuilding building in buildings)
                 {
-                    // The join on Job is not grouped. A building with two saved jobs returns each
-                    // asset twice, and the samples are loaded for each copy.
+                    // GROUP BY keeps each asset once, however many saved jobs its building has.
                     List<UploadingAsset> assets = DataService.ExecuteQuery<UploadingAsset>($"" +
                         $"SELECT a.AssetId, a.AssetName, a.BuildingId, a.AssetTypeId, a.OrgId, a.AreaName, a.SpaceName " +
                         $"FROM Asset a " +
                         $"INNER JOIN Job j ON a.BuildingId = j.BuildingId " +
-                        $"WHERE a.BuildingId = {building.BuildingId} AND j.IsSaved = 1") ?? new List<UploadingAsset>();
+                        $"WHERE a.BuildingId = {building.BuildingId} AND j.IsSaved = 1 " +
+                        $"GROUP BY a.AssetId, a.AssetName, a.BuildingId, a.AssetTypeId, a.OrgId") ?? new List<UploadingAsset>();
 
                     foreach (UploadingAsset asset in assets)
                     {
@@ -217,28 +218,30 @@ namespace Eldavel.Mobile.Shared.Data.LIMS
         {
             // Clears everything a site mapping points to, working from samples out to the site,
             // and then the mapping itself. Each row holds a single AssetId and BuildingId, so only
-            // those ids are removed.
-            List<MapEntity> mapSites = DataService.ExecuteQuery<MapEntity>("SELECT EntityId, SiteId, BuildingId, AssetId FROM Map_Entity WHERE  EntityType = 'S'")?.ToList();
+            // those ids are removed. Only mappings whose building has a saved (uploaded) job are
+            // taken, and samples of a job still in progress are kept, so that job keeps its
+            // building, assets and samples, and the site stays while any of its buildings does.
+            List<MapEntity> mapSites = DataService.ExecuteQuery<MapEntity>("SELECT EntityId, SiteId, BuildingId, AssetId FROM Map_Entity WHERE  EntityType = 'S' AND BuildingId IN (SELECT BuildingId FROM Job WHERE IsSaved = 1)")?.ToList();
             if (mapSites != null)
             {
                 foreach (MapEntity siteEntity in mapSites)
                 {
-                    DataService.ExecuteNonQuery($"DELETE FROM Asset_Sample WHERE AssetId = {siteEntity.AssetId};");
+                    DataService.ExecuteNonQuery($"DELETE FROM Asset_Sample WHERE AssetId = {siteEntity.AssetId} AND JobId NOT IN (SELECT JobId FROM Job WHERE IsSaved = 0);");
                     DataService.ExecuteNonQuery($"DELETE FROM Asset WHERE AssetId = {siteEntity.AssetId};");
                     DataService.ExecuteNonQuery($"DELETE FROM Building WHERE BuildingId = {siteEntity.BuildingId};");
-                    DataService.ExecuteNonQuery($"DELETE FROM Site WHERE SiteId = {siteEntity.SiteId};");
+                    DataService.ExecuteNonQuery($"DELETE FROM Site WHERE SiteId = {siteEntity.SiteId} AND SiteId NOT IN (SELECT SiteId FROM Building);");
                     DataService.ExecuteNonQuery($"DELETE FROM Job WHERE BuildingId = {siteEntity.BuildingId};");
                     DataService.ExecuteNonQuery($"DELETE FROM Map_Entity WHERE EntityId = {siteEntity.EntityId}");
                 }
             }
 
             // Building mappings go through the same cascade, except the Site row is kept.
-            List<MapEntity> mapBuildings = DataService.ExecuteQuery<MapEntity>("SELECT EntityId, SiteId, BuildingId, AssetId FROM Map_Entity WHERE  EntityType = 'B'")?.ToList();
+            List<MapEntity> mapBuildings = DataService.ExecuteQuery<MapEntity>("SELECT EntityId, SiteId, BuildingId, AssetId FROM Map_Entity WHERE  EntityType = 'B' AND BuildingId IN (SELECT BuildingId FROM Job WHERE IsSaved = 1)")?.ToList();
             if (mapBuildings != null)
             {
                 foreach (MapEntity buildingEntity in mapBuildings)
                 {
-                    DataService.ExecuteNonQuery($"DELETE FROM Asset_Sample WHERE AssetId = {buildingEntity.AssetId};");
+                    DataService.ExecuteNonQuery($"DELETE FROM Asset_Sample WHERE AssetId = {buildingEntity.AssetId} AND JobId NOT IN (SELECT JobId FROM Job WHERE IsSaved = 0);");
                     DataService.ExecuteNonQuery($"DELETE FROM Asset WHERE AssetId = {buildingEntity.AssetId};");
                     DataService.ExecuteNonQuery($"DELETE FROM Building WHERE BuildingId = {buildingEntity.BuildingId};");
                     DataService.ExecuteNonQuery($"DELETE FROM Job WHERE BuildingId = {buildingEntity.BuildingId};");
@@ -248,12 +251,12 @@ namespace Eldavel.Mobile.Shared.Data.LIMS
 
             // Asset mappings remove the asset, its samples and every job on its building. The
             // Building and Site rows are kept.
-            List<MapEntity> mapAssets = DataService.ExecuteQuery<MapEntity>("SELECT EntityId, SiteId, BuildingId, AssetId FROM Map_Entity WHERE EntityType = 'A'")?.ToList();
+            List<MapEntity> mapAssets = DataService.ExecuteQuery<MapEntity>("SELECT EntityId, SiteId, BuildingId, AssetId FROM Map_Entity WHERE EntityType = 'A' AND BuildingId IN (SELECT BuildingId FROM Job WHERE IsSaved = 1)")?.ToList();
             if (mapAssets != null)
             {
                 foreach (MapEntity assetEntity in mapAssets)
                 {
-                    DataService.ExecuteNonQuery($"DELETE FROM Asset_Sample WHERE AssetId = {assetEntity.AssetId};");
+                    DataService.ExecuteNonQuery($"DELETE FROM Asset_Sample WHERE AssetId = {assetEntity.AssetId} AND JobId NOT IN (SELECT JobId FROM Job WHERE IsSaved = 0);");
                     DataService.ExecuteNonQuery($"DELETE FROM Asset WHERE AssetId = {assetEntity.AssetId};");
                     DataService.ExecuteNonQuery($"DELETE FROM Job WHERE BuildingId = {assetEntity.BuildingId};");
                     DataService.ExecuteNonQuery($"DELETE FROM Map_Entity WHERE EntityId = {assetEntity.EntityId}");

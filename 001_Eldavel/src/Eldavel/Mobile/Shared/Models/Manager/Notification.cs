@@ -86,7 +86,7 @@ namespace Eldavel.Mobile.Shared.Models.Manager
                 // No null check here, unlike DisplayCreatedDatetime, so a null date goes straight
                 // to ParseDateTime.
                 TimeSpan timeSpan = new TimeSpan(DateTime.Now.Ticks -
-                    CreatedDatetime.ParseDateTime().Ticks);
+                    CreatedDatetime.ParseDateTime().Ticks).Duration();
                 double secs = System.Math.Abs(timeSpan.TotalSeconds);
 
                 if (secs < SECOND * 60)

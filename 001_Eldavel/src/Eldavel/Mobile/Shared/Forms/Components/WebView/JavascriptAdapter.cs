@@ -17,7 +17,7 @@ namespace Eldavel.Mobile.Shared.Forms.Components.WebView
     {
         private static int _retryCount;
 
-        public static void DataFromJavascript(string data)
+        public static async void DataFromJavascript(string data)
         {
             try
             {
@@ -25,13 +25,13 @@ namespace Eldavel.Mobile.Shared.Forms.Components.WebView
                 switch (functionalTypes)
                 {
                     case JavascriptFunctionalTypes.ScormTrace:
-                        ScormTrace(data);
+                        await ScormTrace(data);
                         break;
                     case JavascriptFunctionalTypes.AlertPopup:
                         AlertPopup(data);
                         break;
                     case JavascriptFunctionalTypes.Report:
-                        Report(data);
+                        await Report(data);
                         break;
                 }
             }
@@ -86,14 +86,14 @@ namespace Eldavel.Mobile.Shared.Forms.Components.WebView
             Alert.ShowAlertAsync(scriptAlert.Data.Title, scriptAlert.Data.Message, WebViewPage.BackAction);
         }
 
-        private static void Report(string data)
+        private static async Task Report(string data)
         {
             var dataReport = JsonConvert.DeserializeObject<JavascriptDataModelBase<Download>>(data);
             var notificationId = dataReport.Data.NotificationId;
             var notification = NotificationData.NotificationDetail(notificationId);
             notification.AdditionalNotificationTypeId = NotificationType.Report;
 
-            DownloadFileAsync(notification);
+            await DownloadFileAsync(notification);
         }
 
         private static async Task<bool> UpdateUserTraceAsync(ScormTrace data)
@@ -174,6 +174,11 @@ namespace Eldavel.Mobile.Shared.Forms.Components.WebView
                     await Task.Delay(Constants.DELAY_FOURHUNDRED);
                     DependencyService.Get<ILoading>().HideLoadingPage();
                 });
+            }
+
+            if (base64 == null || !base64.Success)
+            {
+                return;
             }
 
             if (Device.RuntimePlatform == "Android")

@@ -144,6 +144,7 @@ namespace Eldavel.Mobile.Shared.Forms.Components.WebView
                 if (gridExit.IsVisible)
                 {
                     WebViewPageViewModel.ExitAction.Invoke(true);
+                    return;
                 }
 
                 ShowCloseConfirmationAlert();

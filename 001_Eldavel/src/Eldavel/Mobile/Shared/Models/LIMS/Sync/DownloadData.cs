@@ -24,16 +24,16 @@ namespace Eldavel.Mobile.Shared.Models.LIMS.Sync
         /// </summary>
         public override string ToString()
         {
-            // A null array makes string.Join see a null array and throw, so call this only when
-            // every array is set.
+            // A null array is printed as an empty list, so a payload with an omitted section can
+            // still be logged.
             return "{" +
-                $"'Orgs':[{string.Join(",", Orgs?.Select(x => x.ToString()).ToArray())}]" +
-                $", 'Sites':[{string.Join(",", Sites?.Select(x => x.ToString()).ToArray())}]" +
-                $", 'Buildings':[{string.Join(",", Buildings?.Select(x => x.ToString()).ToArray())}]" +
-                $", 'Assets':[{string.Join(",", Assets?.Select(x => x.ToString()).ToArray())}]" +
-                $", 'AssetTypes':[{string.Join(",", AssetTypes?.Select(x => x.ToString()).ToArray())}]" +
-                $", 'AnalysisTypes':[{string.Join(",", AnalysisTypes?.Select(x => x.ToString()).ToArray())}]" +
-                $", 'SysMatrixTypes':[{string.Join(",", SysMatrixTypes?.Select(x => x.ToString()).ToArray())}]" +
+                $"'Orgs':[{string.Join(",", Orgs?.Select(x => x.ToString()).ToArray() ?? new string[0])}]" +
+                $", 'Sites':[{string.Join(",", Sites?.Select(x => x.ToString()).ToArray() ?? new string[0])}]" +
+                $", 'Buildings':[{string.Join(",", Buildings?.Select(x => x.ToString()).ToArray() ?? new string[0])}]" +
+                $", 'Assets':[{string.Join(",", Assets?.Select(x => x.ToString()).ToArray() ?? new string[0])}]" +
+                $", 'AssetTypes':[{string.Join(",", AssetTypes?.Select(x => x.ToString()).ToArray() ?? new string[0])}]" +
+                $", 'AnalysisTypes':[{string.Join(",", AnalysisTypes?.Select(x => x.ToString()).ToArray() ?? new string[0])}]" +
+                $", 'SysMatrixTypes':[{string.Join(",", SysMatrixTypes?.Select(x => x.ToString()).ToArray() ?? new string[0])}]" +
                 "}";
         }
 

@@ -39,8 +39,9 @@ namespace Eldavel.Mobile.Shared.Models.Manager.JavaScript
 				if (Trace != string.Empty && Trace != null)
 				{			
 					// Parses in two stages: the trace, then its suspend-data string. If the trace
-					// has no such field, Result is null.
-					return JsonConvert.DeserializeObject<ScormResult>(ScormResultBase.Result);
+					// has no such field, Result is null and so is this property.
+					var result = ScormResultBase?.Result;
+					return result == null ? null : JsonConvert.DeserializeObject<ScormResult>(result);
 				}
 				return null;
 			}

@@ -5,6 +5,7 @@ using Xamarin.Forms.Xaml;
 using SignaturePad.Forms;
 using System.IO;
 using Eldavel.Mobile.Shared.Forms.Components.Main;
+using Eldavel.Mobile.Shared.Forms.Interfaces;
 
 namespace Eldavel.Mobile.Shared.Forms.Components.Signature.Views
 {
@@ -43,16 +44,25 @@ namespace Eldavel.Mobile.Shared.Forms.Components.Signature.Views
 
         private async void SaveClicked(object sender, EventArgs e)
         {
-            var stream = await sig_view.GetImageStreamAsync(SignatureImageFormat.Png, Color.Black, Color.White, true, true);
-            // Name comes from the current local time, so two saves formatted to the same value
-            // write the same file.
-            var fileName = DateTime.Now.ToDateTimeString(Constants.FORMAT_DATETIMEDEFAULT) + Constants.IMG_SIGNFORMAT;
+            try
+            {
+                using (var stream = await sig_view.GetImageStreamAsync(SignatureImageFormat.Png, Color.Black, Color.White, true, true))
+                {
+                    // Name comes from the current local time, so two saves formatted to the same value
+                    // write the same file.
+                    var fileName = DateTime.Now.ToDateTimeString(Constants.FORMAT_DATETIMEDEFAULT) + Constants.IMG_SIGNFORMAT;
 
-            var memStream = new MemoryStream();
-            stream.CopyTo(memStream);
-            File.WriteAllBytes(Path.Combine(AppSettings.PicturesPath, fileName), memStream.ToArray());
+                    var memStream = new MemoryStream();
+                    stream.CopyTo(memStream);
+                    File.WriteAllBytes(Path.Combine(AppSettings.PicturesPath, fileName), memStream.ToArray());
 
-            SaveAction?.Invoke(fileName);
+                    SaveAction?.Invoke(fileName);
+                }
+            }
+            catch (Exception ex)
+            {
+                DependencyService.Get<ILoggerException>().LogErrors("SignaturePage", nameof(SaveClicked), ex.Message, ex, ex.StackTrace);
+            }
         }
     }
 }
