@@ -79,6 +79,26 @@ namespace LIMS.Tests
         }
 
         [Fact]
+        public void SavedTemperatureKeepsItsDecimalsOnAPhoneWithADecimalComma()
+        {
+            var asset = NewSampleOnJob(1);
+            var culture = Phone.OnUi(() => System.Globalization.CultureInfo.CurrentCulture);
+            Phone.OnUi(() => System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.GetCultureInfo("de-DE"));
+            try
+            {
+                Flow.FillSample(Phone, asset);
+                Phone.Tap("Save");
+            }
+            finally
+            {
+                Phone.OnUi(() => System.Globalization.CultureInfo.CurrentCulture = culture);
+            }
+
+            Phone.Tap(Flow.Rows(Phone)[0]);
+            Assert.True(Phone.Shows("\"Enter Temperature\": 12.5"), Phone.Screen());
+        }
+
+        [Fact]
         public void Save_RefusesASecondSampleOfTheSameAnalysisMatrixDayAndAsset()
         {
             var asset = NewSampleOnJob(2);

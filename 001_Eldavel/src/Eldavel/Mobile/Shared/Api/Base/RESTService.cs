@@ -28,7 +28,7 @@ namespace Eldavel.Mobile.Shared.Api.Base
         #region Constants
         private const int WEBTIMEOUTSECONDS = 180;
 
-        private const string WEBMETHOD_MOBILELOGIN = "account/mobilelogin";
+        private const string WEBMETHOD_MOBILELOGIN = "api/account/mobilelogin/v1";
 
         private const string RESPONSE_TYPE = "application/json";
 
@@ -116,7 +116,7 @@ namespace Eldavel.Mobile.Shared.Api.Base
                         });
 
                         if (loginResponse.Success)
-                            return await CallAsync<T>(type, webMethod, content, null, null);
+                            return await CallAsync<T>(type, webMethod, content, server, optionalHeaders);
                     }
                     else
                     {

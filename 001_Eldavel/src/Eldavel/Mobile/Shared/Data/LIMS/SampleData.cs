@@ -738,7 +738,7 @@ namespace Eldavel.Mobile.Shared.Data.LIMS
 
         public static IEnumerable<Sample> UpdateSamplesDateAndTimeById(int SampleId, string date, decimal temperature, int isCollected)
         {
-            return DataService.ExecuteQuery<Sample>($"UPDATE Asset_Sample SET DateOfSample ='{date?.OverrideSingleQuote()}', Temperature = {temperature}, IsCollected = {isCollected} "
+            return DataService.ExecuteQuery<Sample>($"UPDATE Asset_Sample SET DateOfSample ='{date?.OverrideSingleQuote()}', Temperature = {temperature.ToString(CultureInfo.InvariantCulture)}, IsCollected = {isCollected} "
                     + $"WHERE SampleId = {SampleId} ");
         }
 
