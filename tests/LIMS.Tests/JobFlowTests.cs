@@ -63,6 +63,10 @@ namespace LIMS.Tests
             Phone.Tap("[add_new.png]");
             Assert.True(Flow.Toasted(Phone, Constants.ERR_JOBREF), string.Join("\n", Phone.Messages));
             Assert.Equal("JobDetailsPage", Phone.TopPageName);
+
+            // The hardware back closes only this page, and the ref stays with the first job.
+            Phone.Do("back");
+            Assert.Equal("AddJobPage", Phone.TopPageName);
         }
 
         [Fact]

@@ -58,7 +58,7 @@ namespace Eldavel.Mobile
         /// <summary>
         /// Fixed width with no separators: 14 digits in all (4+2+2+2+2+2).
         /// </summary>
-        public static readonly string FORMAT_DATETIMEDEFAULT = "yyyyMMddhhmmss";
+        public static readonly string FORMAT_DATETIMEDEFAULT = "yyyyMMddHHmmss";
 
         /// <summary>
         /// 'T' is not a specifier and is written literally. "fff" always gives three millisecond

@@ -85,10 +85,10 @@ namespace LIMS.ViewModels
             Draft = "Draft";
             DraftColor = "#FFA500";
 
-            // FirstOrDefault returns null when no organisation matches LimsUtil.SelectedOrg, and
-            // the next line then throws; the constructor does not catch it.
+            // FirstOrDefault returns null when no organisation matches LimsUtil.SelectedOrg; the
+            // company name then stays empty.
             var _selectedOrg = new ObservableCollection<Organisation>(LimsUtil.Orgs).FirstOrDefault(x => x.OrgID == LimsUtil.SelectedOrg);
-            CompanyName = _selectedOrg.CompanyName;
+            CompanyName = _selectedOrg?.CompanyName;
         }
 
         private void RedirectToSelectSamplePage(object obj)
@@ -230,10 +230,9 @@ namespace LIMS.ViewModels
             {
                 var jobList = SampleData.GetJobByBuildingId(buildingId);
                 JobRef = jobList.JobRef;
-                // Shows the stored UpdatedDateTime as written, which InsertOrUpdateJob sets from
-                // UTC, with no conversion to local time.
-                var time = jobList.UpdatedDateTime.ToString("HH:mm");
-                var date = jobList.UpdatedDateTime.ToString("dd/MM/yyyy");
+                // InsertOrUpdateJob stores UpdatedDateTime in UTC; it is shown in local time.
+                var time = jobList.UpdatedDateTime.ToLocalTime().ToString("HH:mm");
+                var date = jobList.UpdatedDateTime.ToLocalTime().ToString("dd/MM/yyyy");
                 UpdatedDateTime = "Saved:" + time + ", " + date;
                 JobId = jobList.JobId;
                 // Shown as "3 of 5 Samples added": the collected count, then the count from
@@ -260,9 +259,9 @@ namespace LIMS.ViewModels
                 return;
 
             }
-            // No job yet for this building: shows the current UTC time as a placeholder and hides
+            // No job yet for this building: shows the current local time as a placeholder and hides
             // the sample list.
-            UpdatedDateTime = "Saved:" + DateTime.UtcNow.ToString("HH:mm") + ", " + DateTime.UtcNow.ToString("dd/MM/yyyy");
+            UpdatedDateTime = "Saved:" + DateTime.Now.ToString("HH:mm") + ", " + DateTime.Now.ToString("dd/MM/yyyy");
             NoOfSamples = "Please add samples";
             IsDataVisible = false;
         }

@@ -22,11 +22,12 @@ namespace LIMS.Views
             int JobR = SampleData.JobRefCheck(jobRef.Text);
             // A nonzero JobR that differs from this building's job, or any match when the building
             // has no job, means the reference belongs to another job, so the page closes without
-            // saving.
+            // saving. It is closed here, so the back press is reported as handled.
             if (JobR != 0 && (Job?.JobId != JobR || Job == null))
             {
                 MainMasterDetailPage.PopPageAction?.Invoke();
                 AddJobPageViewModel.LoadDataAction?.Invoke();
+                return true;
             }
             else if(jobRef.Text != null && jobRef.Text != "")
             {

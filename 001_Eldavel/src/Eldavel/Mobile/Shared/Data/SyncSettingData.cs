@@ -40,13 +40,12 @@ namespace Eldavel.Mobile.Shared.Data
                         NotificationsEnabled = {3},
                         SyncFrequencyMins = {4} WHERE ID = 1;";
 
-            // Booleans are stored as 1/0. A null or MinValue date becomes a C# null, which
-            // string.Format writes as empty text, so the column is set to nothing rather than to a
-            // quoted date.
+            // Booleans are stored as 1/0. A null or MinValue date is written as SQL NULL rather
+            // than as a quoted date.
             var args = new object[] {
                 settings.AutoSync ? 1 : 0,
                 settings.WifiOnly ? 1 : 0,
-                settings.LastSyncDate == null || settings.LastSyncDate == System.DateTime.MinValue ? null : "'" + settings.LastSyncDate.ToString() + "'",
+                settings.LastSyncDate == null || settings.LastSyncDate == System.DateTime.MinValue ? "NULL" : "'" + settings.LastSyncDate.ToString() + "'",
                 settings.NotificationsEnabled ? 1 : 0,
                 settings.SyncFrequencyMins
             };
