@@ -152,12 +152,14 @@ namespace LIMS.Droid
 
             // Detach before attaching so that running Init again, for example when the activity is
             // recreated, leaves each handler subscribed once and a sync event does not fire it
-            // twice.
-            SyncService.Instance.SyncStarted -= Sync_Started;
-            SyncService.Instance.SyncMissed -= Sync_Missed;
-            SyncService.Instance.SyncCompleted -= Sync_Completed;
-            SyncService.Instance.SyncConnectivityDrop -= Sync_ConnectivityDropped;
-            SyncService.Instance.SyncFailed -= Sync_Failed;
+            // twice. Instance is still the activity that attached them last (this one, or the one
+            // being replaced), so its handlers are the ones removed.
+            var attached = Instance ?? this;
+            SyncService.Instance.SyncStarted -= attached.Sync_Started;
+            SyncService.Instance.SyncMissed -= attached.Sync_Missed;
+            SyncService.Instance.SyncCompleted -= attached.Sync_Completed;
+            SyncService.Instance.SyncConnectivityDrop -= attached.Sync_ConnectivityDropped;
+            SyncService.Instance.SyncFailed -= attached.Sync_Failed;
 
             SyncService.Instance.SyncStarted += Sync_Started;
             SyncService.Instance.SyncMissed += Sync_Missed;

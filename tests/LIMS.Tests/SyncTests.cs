@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Eldavel.Mobile;
 using Xunit;
 
@@ -95,6 +96,22 @@ namespace LIMS.Tests
             Phone.Wait();
 
             Assert.True(Phone.Shows("Duplicate Sample") && Phone.Shows(held), Phone.Screen());
+        }
+
+        [Fact]
+        public void OnlyTheLatestSyncPageHandlesSyncEvents()
+        {
+            SignIn();
+            Flow.SelectClient(Phone);
+            for (var i = 0; i < 2; i++)
+            {
+                Phone.Do("menu");
+                Phone.Tap("Synchronise");
+            }
+
+            var pageModels = Phone.OnUi(() => Eldavel.Mobile.Shared.Sync.SyncService.Instance.SyncCompleted.GetInvocationList()
+                .Select(d => d.Target).OfType<LIMS.ViewModels.SyncPageViewModel>().Distinct().Count());
+            Assert.Equal(1, pageModels);
         }
 
         [Fact]

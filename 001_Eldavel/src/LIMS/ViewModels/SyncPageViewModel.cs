@@ -178,8 +178,14 @@ namespace LIMS.ViewModels
                 SyncCommand = new Command(OnSyncClicked);
                 RadioBtnAutoCommand = new Command(OnRadioBtnAutoClicked);
                 RadioBtnManualCommand = new Command(OnRadioBtnManualClicked);
-                // Drop handlers left by earlier instances so only this one reloads. Without this,
-                // each new page model would add another handler.
+                // Drop handlers left by earlier instances so only this one reloads and handles sync
+                // events. Without this, each new page model would add another handler.
+                if (LoadDataAction?.Target is SyncPageViewModel previous)
+                {
+                    SyncService.Instance.SyncStarted -= previous.SyncEvent_Started;
+                    SyncService.Instance.SyncCompleted -= previous.SyncEvent_Completed;
+                    SyncService.Instance.SyncNotAllowed -= previous.SyncEvent_SyncNotAllowed;
+                }
                 if(LoadDataAction != null)
                 {
                     LoadDataAction = null;
@@ -247,12 +253,13 @@ namespace LIMS.ViewModels
         }
         /// <summary>
         /// Shows why the sync did not run, then restores the page as after a completed sync, so the
-        /// button is enabled again.
+        /// button is enabled again. While another sync runs, its own completion restores the page.
         /// </summary>
         public void SyncEvent_SyncNotAllowed(bool isSyncing, NetworkState networkState)
         {
             DependencyService.Get<INotification>().Alert(isSyncing ? Constants.ALERT_SYNCRUNNING : Constants.ALERT_CANNOTSYNC, TSpan.TLong);
-            SyncEvent_Completed();
+            if (!isSyncing)
+                SyncEvent_Completed();
         }
 
         private void SyncEvent_Completed()

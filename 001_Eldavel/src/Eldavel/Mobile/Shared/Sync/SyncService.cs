@@ -21,6 +21,7 @@ namespace Eldavel.Mobile.Shared.Sync
 
         private static SyncService _instance;
         private System.Timers.Timer _timer;
+        private readonly object _syncGate = new object();
 
         #endregion Instance
 
@@ -67,12 +68,12 @@ namespace Eldavel.Mobile.Shared.Sync
 
         public async Task RunSynchronizeAsync()
         {
-            RunSynchronizeAsync(false);
+            await RunSynchronizeAsync(false);
         }
 
         public async Task RunSynchronizeAsync(bool configureAwait)
         {
-            Task.Run(() =>
+            await Task.Run(() =>
             {
                 InternalSynchronize();
             }).ConfigureAwait(configureAwait);
@@ -99,11 +100,17 @@ namespace Eldavel.Mobile.Shared.Sync
 
         private void InternalSynchronize()
         {
-            if (!IsAllowedToSync())
+            // The check and the claim are taken together, so a timer tick and a manual sync
+            // cannot both start.
+            lock (_syncGate)
             {
-                Status = SyncStatus.NotAllowed;
-                SyncNotAllowed?.Invoke(IsSynchronizing, AppSettings.SyncSettings.GetNetworkState());
-                return;
+                if (!IsAllowedToSync())
+                {
+                    Status = SyncStatus.NotAllowed;
+                    SyncNotAllowed?.Invoke(IsSynchronizing, AppSettings.SyncSettings.GetNetworkState());
+                    return;
+                }
+                IsSynchronizing = true;
             }
 
             try
@@ -172,7 +179,8 @@ namespace Eldavel.Mobile.Shared.Sync
             finally
             {
                 IsSynchronizing = false;
-                _timer.Enabled = true;          // enable timer
+                if (_timer != null)
+                    _timer.Enabled = true;      // enable timer, unless disposed meanwhile
 
                 SyncCompleted?.Invoke();
             }
