@@ -88,6 +88,9 @@ namespace LIMS.Tests
             Phone.Tap("+");
             Phone.Tap("-");
             Assert.True(Phone.Find("entry: 3") > 0, Phone.Screen());
+            // A count that is not a whole number keeps the last one.
+            Phone.Type("entry: 3", "3.");
+            Assert.Empty(Phone.AppErrors);
             Phone.Tap("Add");
 
             Assert.True(Flow.Toasted(Phone, Constants.MSG_RECORDSAVED), string.Join("\n", Phone.Messages));
