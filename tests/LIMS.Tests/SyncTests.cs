@@ -79,6 +79,36 @@ namespace LIMS.Tests
         }
 
         [Fact]
+        public void SyncClearsASubmittedJobOnAnAssetFromTheServer()
+        {
+            SignIn();
+            Flow.SelectClient(Phone);
+            Phone.Tap("[add_new.png]");
+            Phone.Tap("[add_new.png]");
+            Phone.Type("Enter Customer", "ACME");
+            Phone.Type("Enter Site", "Riverside Campus"); // stubs/Server/seed.json
+            Phone.Type("Enter Building", "Block A");
+            Phone.Tap("Save");
+            Phone.Tap("Riverside Campus, Block A");
+            Flow.AddSamples(Phone, Flow.Unique("JOB"), 1);
+            Phone.Tap(Flow.Rows(Phone)[0]);
+            Flow.FillSample(Phone, "TMV-G01", area: "Ground Floor", space: "Kitchen");
+            Phone.Tap("Save");
+            Flow.BackTo(Phone, "JobDetailsPage");
+            Phone.Tap("Submit Job");
+            Phone.Tap("Yes");
+
+            Phone.Do("menu");
+            Phone.Tap("Synchronise");
+            Phone.Tap("SYNC NOW");
+            Phone.Tap("Yes");
+            Phone.Wait();
+
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM Asset_Sample"));
+            Assert.Equal(0, Count("SELECT COUNT(*) FROM Job"));
+        }
+
+        [Fact]
         public void SyncNamesASubmittedSampleWhoseCocNumberTheServerAlreadyHolds()
         {
             const string held = "SS-0101249300-01"; // stubs/Server/seed.json, serverSamples

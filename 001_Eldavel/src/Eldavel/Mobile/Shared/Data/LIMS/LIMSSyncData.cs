@@ -266,6 +266,9 @@ namespace Eldavel.Mobile.Shared.Data.LIMS
             // Removes the samples that were uploaded unlinked. With no samples the IN list is
             // empty; when Samples is null, string.Join is handed a null sequence.
             DataService.ExecuteNonQuery($"DELETE FROM Asset_Sample WHERE SampleId IN ({string.Join(',', item.Samples?.Select(x => x.SampleId))})");
+            // Their jobs go too, as the mapped jobs above do: a saved job left with no samples
+            // has been uploaded in full.
+            DataService.ExecuteNonQuery("DELETE FROM Job WHERE IsSaved = 1 AND JobId NOT IN (SELECT JobId FROM Asset_Sample)");
         }
     }
 }
