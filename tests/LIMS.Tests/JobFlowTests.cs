@@ -157,15 +157,16 @@ namespace LIMS.Tests
             Assert.True(phone.TopPageName == "SamplesPage", screen);
         }
 
-        /// <summary>From Samples or NEW JOB: adds a new site and building; returns its NEW JOB row text ("Site, Building").</summary>
-        public static string AddBuilding(Phone phone)
+        /// <summary>From Samples or NEW JOB: adds a site and building (new ones unless named); returns its NEW JOB row
+        /// text ("Site, Building").</summary>
+        public static string AddBuilding(Phone phone, string site = null, string building = null)
         {
             if (phone.TopPageName == "SamplesPage")
             {
                 phone.Tap("[add_new.png]");
             }
             phone.Tap("[add_new.png]");
-            var (site, building) = (Unique("Site"), Unique("Block"));
+            (site, building) = (site ?? Unique("Site"), building ?? Unique("Block"));
             phone.Type("Enter Customer", "ACME");
             phone.Type("Enter Site", site);
             phone.Type("Enter Building", building);

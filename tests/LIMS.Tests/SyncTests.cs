@@ -9,6 +9,16 @@ namespace LIMS.Tests
     {
         private SQLite.SQLiteConnection Database() => new SQLite.SQLiteConnection(Path.Combine(Phone.DocumentsDir, "BzLocal.db"));
 
+        /// <summary>Menu → Synchronise → SYNC NOW → Yes, and waits for the sync.</summary>
+        private void SyncNow()
+        {
+            Phone.Do("menu");
+            Phone.Tap("Synchronise");
+            Phone.Tap("SYNC NOW");
+            Phone.Tap("Yes");
+            Phone.Wait();
+        }
+
         private long Count(string sql)
         {
             using var connection = Database();
@@ -47,11 +57,7 @@ namespace LIMS.Tests
             var coc = Flow.SubmittedJob(Phone);
             Assert.Equal(1, Count("SELECT COUNT(*) FROM Asset_Sample"));
 
-            Phone.Do("menu");
-            Phone.Tap("Synchronise");
-            Phone.Tap("SYNC NOW");
-            Phone.Tap("Yes");
-            Phone.Wait();
+            SyncNow();
 
             Assert.Contains(coc, File.ReadAllText(Path.Combine(ServerData, "store.json")));
             Assert.Equal(0, Count("SELECT COUNT(*) FROM Asset_Sample"));
@@ -67,11 +73,7 @@ namespace LIMS.Tests
             Flow.AddSamples(Phone, Flow.Unique("JOB"), 2);
             Flow.BackTo(Phone, "AddJobPage");
 
-            Phone.Do("menu");
-            Phone.Tap("Synchronise");
-            Phone.Tap("SYNC NOW");
-            Phone.Tap("Yes");
-            Phone.Wait();
+            SyncNow();
 
             Assert.Equal(1, Count("SELECT COUNT(*) FROM Job WHERE IsSaved = 0"));
             Assert.Equal(2, Count("SELECT COUNT(*) FROM Asset_Sample"));
@@ -83,13 +85,7 @@ namespace LIMS.Tests
         {
             SignIn();
             Flow.SelectClient(Phone);
-            Phone.Tap("[add_new.png]");
-            Phone.Tap("[add_new.png]");
-            Phone.Type("Enter Customer", "ACME");
-            Phone.Type("Enter Site", "Riverside Campus"); // stubs/Server/seed.json
-            Phone.Type("Enter Building", "Block A");
-            Phone.Tap("Save");
-            Phone.Tap("Riverside Campus, Block A");
+            Phone.Tap(Flow.AddBuilding(Phone, "Riverside Campus", "Block A")); // stubs/Server/seed.json
             Flow.AddSamples(Phone, Flow.Unique("JOB"), 1);
             Phone.Tap(Flow.Rows(Phone)[0]);
             Flow.FillSample(Phone, "TMV-G01", area: "Ground Floor", space: "Kitchen");
@@ -98,11 +94,7 @@ namespace LIMS.Tests
             Phone.Tap("Submit Job");
             Phone.Tap("Yes");
 
-            Phone.Do("menu");
-            Phone.Tap("Synchronise");
-            Phone.Tap("SYNC NOW");
-            Phone.Tap("Yes");
-            Phone.Wait();
+            SyncNow();
 
             Assert.Equal(0, Count("SELECT COUNT(*) FROM Asset_Sample"));
             Assert.Equal(0, Count("SELECT COUNT(*) FROM Job"));
@@ -119,11 +111,7 @@ namespace LIMS.Tests
                 Assert.Equal(1, connection.Execute("UPDATE Asset_Sample SET CocNo = ? WHERE CocNo = ?", held, coc));
             }
 
-            Phone.Do("menu");
-            Phone.Tap("Synchronise");
-            Phone.Tap("SYNC NOW");
-            Phone.Tap("Yes");
-            Phone.Wait();
+            SyncNow();
 
             Assert.True(Phone.Shows("Duplicate Sample") && Phone.Shows(held), Phone.Screen());
         }

@@ -231,8 +231,9 @@ namespace LIMS.ViewModels
                 var jobList = SampleData.GetJobByBuildingId(buildingId);
                 JobRef = jobList.JobRef;
                 // InsertOrUpdateJob stores UpdatedDateTime in UTC; it is shown in local time.
-                var time = jobList.UpdatedDateTime.ToLocalTime().ToString("HH:mm");
-                var date = jobList.UpdatedDateTime.ToLocalTime().ToString("dd/MM/yyyy");
+                var saved = jobList.UpdatedDateTime.ToLocalTime();
+                var time = saved.ToString("HH:mm");
+                var date = saved.ToString("dd/MM/yyyy");
                 UpdatedDateTime = "Saved:" + time + ", " + date;
                 JobId = jobList.JobId;
                 // Shown as "3 of 5 Samples added": the collected count, then the count from

@@ -115,7 +115,6 @@ namespace Eldavel.Mobile.Shared.Sync
 
             try
             {
-                IsSynchronizing = true;
                 _timer.Enabled = false;          // disable timer whilst syncing
 
                 SyncStarted?.Invoke();
