@@ -209,9 +209,16 @@ namespace LIMS.Tests
         public static string SubmittedJob(Phone phone)
         {
             JobWithSamples(phone, 2);
+            return SubmitFirstSample(phone, Unique("Asset"));
+        }
+
+        /// <summary>On Select samples: fills in the first sample on <paramref name="asset"/>, then submits the job;
+        /// returns that sample's CoC number.</summary>
+        public static string SubmitFirstSample(Phone phone, string asset, string area = "Ground", string space = "Kitchen")
+        {
             var row = Rows(phone)[0];
             phone.Tap(row);
-            FillSample(phone, Unique("Asset"));
+            FillSample(phone, asset, area: area, space: space);
             phone.Tap("Save");
             BackTo(phone, "JobDetailsPage");
             phone.Tap("Submit Job");

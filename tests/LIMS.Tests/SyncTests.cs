@@ -87,12 +87,7 @@ namespace LIMS.Tests
             Flow.SelectClient(Phone);
             Phone.Tap(Flow.AddBuilding(Phone, "Riverside Campus", "Block A")); // stubs/Server/seed.json
             Flow.AddSamples(Phone, Flow.Unique("JOB"), 1);
-            Phone.Tap(Flow.Rows(Phone)[0]);
-            Flow.FillSample(Phone, "TMV-G01", area: "Ground Floor", space: "Kitchen");
-            Phone.Tap("Save");
-            Flow.BackTo(Phone, "JobDetailsPage");
-            Phone.Tap("Submit Job");
-            Phone.Tap("Yes");
+            Flow.SubmitFirstSample(Phone, "TMV-G01", "Ground Floor", "Kitchen");
 
             SyncNow();
 
