@@ -235,7 +235,7 @@ namespace LIMS.Droid
             Notification.Alert("Sync Failed", TSpan.Day);
             // Id 3 differs from the in-progress id 1, so the cancel on the next line leaves this
             // failure notice visible.
-            Notification.ShowNotification(3, "Sync Failed", Constants.ALERT_CANNOTSYNC);
+            Notification.ShowNotification(Constants.MAGICNUMBER_THREE, "Sync Failed", Constants.ALERT_CANNOTSYNC);
             Notification.CancelNotification(1);
         }
 
