@@ -109,7 +109,7 @@ namespace System
             if (!File.Exists(path)) return null;
 
             // Assumes a four-character extension such as ".jpg" on the original file name.
-            var thumbnailPath = path.Substring(0, path.Length - 4) + "_thumb.jpg";
+            var thumbnailPath = path.Substring(0, path.Length - 4) + Eldavel.Mobile.Constants.IMG_THUMBFORMAT;
 
             // Resizing is expected to write the _thumb.jpg file beside the original.
             AppSettings.ImageProcessor.LoadAndResizeBitmap(path);
@@ -136,7 +136,7 @@ namespace System
         /// </summary>
         public static List<string> SplitString(this string str, char splitChar = ',')
         {
-            var winSolutions = new List<string>();
+            var words = new List<string>();
             var subString = string.Empty;
             // The appended space forces the final word to be flushed by the separator branch.
             str += " "; // To occur last item
@@ -155,7 +155,7 @@ namespace System
                         subString = subString.Substring(0, i - 1);
                     }
 
-                    winSolutions.Add(subString);
+                    words.Add(subString);
                     subString = string.Empty;
                 }
                 else if (subString == string.Empty)
@@ -170,7 +170,7 @@ namespace System
             }
 
             // Empty pieces from repeated separators are discarded.
-            return winSolutions.Where(x => !string.IsNullOrEmpty(x)).ToList();
+            return words.Where(x => !string.IsNullOrEmpty(x)).ToList();
         }
 
         public static string OverrideSingleQuote(this string str)
@@ -251,11 +251,11 @@ namespace System
             var formatString = ConvertToString(source);
             // Splits at the midpoint; for odd lengths the second half is longer. Example: "abcde"
             // gives "ab" and "cde".
-            var harfIndex = formatString.Length / 2;
+            var halfIndex = formatString.Length / 2;
             var substring = new[]
             {
-                formatString.Substring(0, harfIndex),
-                formatString.Substring(harfIndex)
+                formatString.Substring(0, halfIndex),
+                formatString.Substring(halfIndex)
             };
 
             // Inserts the local user's PersonID in the middle, e.g. "abcd" with id 7 gives

@@ -38,9 +38,9 @@ namespace LIMS.ViewModels
         public System.Windows.Input.ICommand AddCommand { get; set; }
         public System.Windows.Input.ICommand CancelCommand { get; set; }
 
-        public System.Windows.Input.ICommand IncreamntCommand { get; set; }
+        public System.Windows.Input.ICommand IncrementCommand { get; set; }
 
-        public System.Windows.Input.ICommand DecreamentCommand { get; set; }
+        public System.Windows.Input.ICommand DecrementCommand { get; set; }
 
         /// <summary>
         /// Static so the opener can pass matrix, job, current sample count and matrix name; only
@@ -131,8 +131,8 @@ namespace LIMS.ViewModels
             LoadDataAction += EditData;
             AddCommand = new Command(AddSample);
             CancelCommand = new Command(OnCancelClicked);
-            IncreamntCommand = new Command(OnIncreament);
-            DecreamentCommand = new Command(OnDecreament);
+            IncrementCommand = new Command(OnIncrement);
+            DecrementCommand = new Command(OnDecrement);
             SampleChangedCommand = new Command(SampleChanged);
 
         }
@@ -163,7 +163,7 @@ namespace LIMS.ViewModels
             }
         }
 
-        private void OnIncreament(object obj)
+        private void OnIncrement(object obj)
         {
             try
             {
@@ -174,11 +174,11 @@ namespace LIMS.ViewModels
             }
             catch (Exception e) when (e != null)
             {
-                Logger.LogException(ADDSAMPLEPOPUPVIEWMODEL, "OnIncreament", e.Message, e, e.StackTrace);
+                Logger.LogException(ADDSAMPLEPOPUPVIEWMODEL, "OnIncrement", e.Message, e, e.StackTrace);
             }
         }
 
-        private void OnDecreament(object obj)
+        private void OnDecrement(object obj)
         {
             try
             {
@@ -189,7 +189,7 @@ namespace LIMS.ViewModels
 
             catch (Exception e) when (e != null)
             {
-                Logger.LogException(ADDSAMPLEPOPUPVIEWMODEL, "OnDecreament", e.Message, e, e.StackTrace);
+                Logger.LogException(ADDSAMPLEPOPUPVIEWMODEL, "OnDecrement", e.Message, e, e.StackTrace);
             }
         }
 

@@ -28,7 +28,7 @@ namespace LIMS.ViewModels
         public string SearchText { get { return _searchText; } set { if (_searchText != value) { _searchText = value; OnPropertyChanged(nameof(SearchText)); } } }
         public List<SysMatrixType> SearchFilteredItems { get { return _searchFilteredItems; } set { if (_searchFilteredItems != value) { _searchFilteredItems = value; OnPropertyChanged(nameof(SearchFilteredItems)); } } }
         public List<SysMatrixType> FilterItems { get { return _filterItems; } set { if (_filterItems != value) { _filterItems = value; OnPropertyChanged(nameof(FilterItems)); } } }
-        public ObservableCollection<SysMatrixType> MatrixTypeListList { get { return _matrixTypeList; } set { if (_matrixTypeList != value) { _matrixTypeList = value; OnPropertyChanged(nameof(MatrixTypeListList)); } } }
+        public ObservableCollection<SysMatrixType> MatrixTypeList { get { return _matrixTypeList; } set { if (_matrixTypeList != value) { _matrixTypeList = value; OnPropertyChanged(nameof(MatrixTypeList)); } } }
         public bool IsDataVisible { get { return _isDataVisible; } set { if (_isDataVisible != value) { _isDataVisible = value; OnPropertyChanged(nameof(IsDataVisible)); } } }
 
         public static Action<int> LoadDataAction { get; set; }
@@ -58,11 +58,11 @@ namespace LIMS.ViewModels
 
         private void LoadData()
         {
-            MatrixTypeListList = new ObservableCollection<SysMatrixType>(SampleData.GetSysMatrixType);
+            MatrixTypeList = new ObservableCollection<SysMatrixType>(SampleData.GetSysMatrixType);
             // Prefixes each name with its position letter. This assumes GetSysMatrixType returns
             // new objects on each read; if the same objects come back, each reload adds another
             // prefix.
-            MatrixTypeListList = new ObservableCollection<SysMatrixType>(MatrixTypeListList.Select((x, c) => { x.MatrixType = (RandomString(c) + ". " + x.MatrixType); return x; }).ToList());
+            MatrixTypeList = new ObservableCollection<SysMatrixType>(MatrixTypeList.Select((x, c) => { x.MatrixType = (RandomString(c) + ". " + x.MatrixType); return x; }).ToList());
         }
 
         private void EditData(int jobId)
@@ -98,8 +98,8 @@ namespace LIMS.ViewModels
         {
             // Filters the full list, so letters are given again by position in the filtered
             // result, not kept from the full list.
-            MatrixTypeListList = new ObservableCollection<SysMatrixType>(SampleData.GetSysMatrixType.Where(x => x.MatrixType.StringContains(searchText)));
-            MatrixTypeListList = new ObservableCollection<SysMatrixType>(MatrixTypeListList.Select((x, c) => { x.MatrixType = (RandomString(c) + ". " + x.MatrixType); return x; }).ToList());
+            MatrixTypeList = new ObservableCollection<SysMatrixType>(SampleData.GetSysMatrixType.Where(x => x.MatrixType.StringContains(searchText)));
+            MatrixTypeList = new ObservableCollection<SysMatrixType>(MatrixTypeList.Select((x, c) => { x.MatrixType = (RandomString(c) + ". " + x.MatrixType); return x; }).ToList());
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace LIMS.Views
         {
             MainMasterDetailPage.PopPageAction?.Invoke();
             // Convert.ToInt32 gives 0 for null label text but throws on empty or non-numeric text.
-            SelectSamplesPageViewModel.LoadDataAction?.Invoke(Convert.ToInt32(matrxId.Text), matrixName.Text, Convert.ToInt32(jobId.Text));
+            SelectSamplesPageViewModel.LoadDataAction?.Invoke(Convert.ToInt32(matrixId.Text), matrixName.Text, Convert.ToInt32(jobId.Text));
             // Returning true cancels the default back navigation, so the page closes only through
             // PopPageAction.
             return (true);
