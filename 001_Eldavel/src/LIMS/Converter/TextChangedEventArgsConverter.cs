@@ -12,8 +12,7 @@ namespace LIMS.Converter
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Expects TextChangedEventArgs; any other value, including null, throws here.
-            var text = (value as TextChangedEventArgs).NewTextValue;
-            return text;
+            return (value as TextChangedEventArgs).NewTextValue;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -506,7 +506,7 @@ namespace LIMS.ViewModels
                     BuildingName=SelectedBuilding.BuildingName,
                     CustomerName=Customer,
                 };
-                SampleData.InsertOrUpdatedata1(mapRecord);
+                SampleData.InsertOrUpdateHistoryBuilding(mapRecord);
                 return true;
             }
             else

@@ -1161,7 +1161,7 @@ namespace LIMS.ViewModels
                     SpaceName = SpaceName,
                 };
                 // _assetId is zero for a new sample and the saved asset's id when editing.
-                var asset = SampleData.InsertOrUpdatedata(assetsCall, _assetId);
+                var asset = SampleData.InsertOrUpdateData(assetsCall, _assetId);
                 // The date string holds only the date. Adding the picked time of day gives the
                 // full sampling moment, e.g. 5 March plus 14:30 gives 5 March 14:30.
                 var dateTimeSample = SampleDate.ConvertDateTime().Add(SampleTime);

@@ -112,16 +112,16 @@ namespace Eldavel.Mobile.Data
         /// <summary>
         /// Zero is accepted as an id; only negative values are rejected.
         /// </summary>
-        public static void ExecuteDelete<T>(int deleteObj)
+        public static void ExecuteDelete<T>(int primaryKey)
         {
-            if (deleteObj < 0)
+            if (primaryKey < 0)
             {
                 throw new ArgumentException("Delete object parameter must be set");
             }
 
             using (SQLiteConnection connection = new SQLiteConnection(Shared.AppSettings.DbPath))
             {
-                connection.Delete<T>(deleteObj);
+                connection.Delete<T>(primaryKey);
                 connection.Commit();
             }
         }

@@ -457,14 +457,14 @@ namespace Eldavel.Mobile.Data
             return returnItems;
         }
 
-        private static List<UploadEntityPhoto> FormatePhoto(string taskId, int entityId)
+        private static List<UploadEntityPhoto> FormatePhoto(string taskIds, int entityId)
         {
-            return DataService.ExecuteQuery<UploadEntityPhoto>($@"SELECT DISTINCT ImageFileName AS ImageName, ImageExtension AS ImageType , Timestamp AS TimeStamp ,Null  AS ImageContent FROM Entity_Photo p JOIN Map_Task_Photo tp ON tp.PhotoId = p.PhotoID AND p.EntityID = 1 AND p.TaskID = 1 WHERE tp.TaskId in ({taskId}) AND tp.EntityId = {entityId}") ?? new List<UploadEntityPhoto>();
+            return DataService.ExecuteQuery<UploadEntityPhoto>($@"SELECT DISTINCT ImageFileName AS ImageName, ImageExtension AS ImageType , Timestamp AS TimeStamp ,Null  AS ImageContent FROM Entity_Photo p JOIN Map_Task_Photo tp ON tp.PhotoId = p.PhotoID AND p.EntityID = 1 AND p.TaskID = 1 WHERE tp.TaskId in ({taskIds}) AND tp.EntityId = {entityId}") ?? new List<UploadEntityPhoto>();
         }
 
-        private static List<UploadEntityNote> FormateNote(string taskId, int entityId)
+        private static List<UploadEntityNote> FormateNote(string taskIds, int entityId)
         {
-            return DataService.ExecuteQuery<UploadEntityNote>($@"SELECT DISTINCT n.NoteID, tn.EntityID, Note, Timestamp FROM Entity_Note n JOIN Map_Task_Note tn ON tn.NoteId = n.NoteID AND n.EntityID = 1 AND n.TaskID = 1 WHERE tn.TaskId in ({taskId}) AND tn.EntityId = {entityId}") ?? new List<UploadEntityNote>();
+            return DataService.ExecuteQuery<UploadEntityNote>($@"SELECT DISTINCT n.NoteID, tn.EntityID, Note, Timestamp FROM Entity_Note n JOIN Map_Task_Note tn ON tn.NoteId = n.NoteID AND n.EntityID = 1 AND n.TaskID = 1 WHERE tn.TaskId in ({taskIds}) AND tn.EntityId = {entityId}") ?? new List<UploadEntityNote>();
         }
 
         private static void FormateSignature(List<Signatures> signatures)
@@ -532,13 +532,13 @@ namespace Eldavel.Mobile.Data
             return result;
         }
 
-        private static int DetermineTaskStatus(List<TaskView> responses)
+        private static int DetermineTaskStatus(List<TaskView> tasks)
         {
             int completedData = 0;
             int notCompleted = 0;
-            foreach (TaskView response in responses)
+            foreach (TaskView task in tasks)
             {
-                switch ((Models.TaskStatus)response.TaskStatusID)
+                switch ((Models.TaskStatus)task.TaskStatusID)
                 {
                     case Models.TaskStatus.CompletedWithNoAccess:
                         return Constants.NOACCESS;
@@ -556,7 +556,7 @@ namespace Eldavel.Mobile.Data
                     return (int)Models.TaskStatus.Process;
                 }                
             }
-            if(notCompleted == responses.Count)
+            if(notCompleted == tasks.Count)
             {
                 return (int)Models.TaskStatus.NotStarted;
             }
@@ -565,13 +565,13 @@ namespace Eldavel.Mobile.Data
 
         private static string TaskIDs(UploadLvmTaskItem item)
         {
-            var tabs = new StringBuilder(item.TaskID.ConvertToString());
+            var ids = new StringBuilder(item.TaskID.ConvertToString());
             foreach (UploadTaskItem linkedItem in item.AssociatedTasks)
             {
-                tabs.Append(string.Format(" ,{0}", linkedItem.TaskID));
+                ids.Append(string.Format(" ,{0}", linkedItem.TaskID));
             }
 
-            return tabs.ToString();
+            return ids.ToString();
         }
     }
 }

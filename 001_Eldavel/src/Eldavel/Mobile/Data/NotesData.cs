@@ -18,15 +18,15 @@ namespace Eldavel.Mobile.Data
         }
         public static void InsertNote(Notes note)
         {
-            DataService.ExecuteInsert<EntityNote>((EntityNote)note);
+            DataService.ExecuteInsert<EntityNote>(note);
         }
         public static void UpdateNote(Notes note)
         {
-            DataService.ExecuteUpdate<EntityNote>((EntityNote)note);
+            DataService.ExecuteUpdate<EntityNote>(note);
         }
         public static void DeleteNote(Notes note)
         {
-            DataService.ExecuteDelete<EntityNote>((EntityNote)note);
+            DataService.ExecuteDelete<EntityNote>(note);
         }
         public static int NotesCount(int entityId)
         {

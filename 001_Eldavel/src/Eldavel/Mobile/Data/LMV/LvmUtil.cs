@@ -28,10 +28,10 @@ namespace Eldavel.Mobile.Data.LMV
             }
         }
 
-        public static void UpdateApplicationSettings(ApplicationSettings helper)
+        public static void UpdateApplicationSettings(ApplicationSettings settings)
         {
             // Null GroupBy and CurrentOrg are stored as 0, matching the reader where 0 means none.
-            DataService.ExecuteNonQuery(string.Format("UPDATE ApplicationSettings SET Site = {0}, Area = {1}, Building = {2}, GroupBy = {3}, ExpandCollapse = {4}, CompleteTask = {5}, OrderBy = {6}, CurrentOrg = {7} WHERE ID = 1", helper.Site, helper.Area, helper.Building, helper.GroupBy ?? 0, helper.ExpandCollapse, helper.CompleteTask, helper.OrderBy, helper.CurrentOrg ?? 0));
+            DataService.ExecuteNonQuery(string.Format("UPDATE ApplicationSettings SET Site = {0}, Area = {1}, Building = {2}, GroupBy = {3}, ExpandCollapse = {4}, CompleteTask = {5}, OrderBy = {6}, CurrentOrg = {7} WHERE ID = 1", settings.Site, settings.Area, settings.Building, settings.GroupBy ?? 0, settings.ExpandCollapse, settings.CompleteTask, settings.OrderBy, settings.CurrentOrg ?? 0));
         }
 
         public static List<Org> Orgs

@@ -27,11 +27,6 @@ namespace Eldavel.Mobile.Shared.Api
 
         public async Task<ServiceResponse<object>> GetLatestTasksAsync(string lastSyncDate, int[] taskIds)
         {
-            var test = new DownloadData
-            {
-                LastSyncDate = lastSyncDate,
-                TaskIDs = taskIds
-            }.ConvertToJson();
             var parameters = new System.Collections.Generic.List<KeyValuePair<string, string>>();
             parameters.Add(new KeyValuePair<string, string>("LastSyncDate", lastSyncDate));
 

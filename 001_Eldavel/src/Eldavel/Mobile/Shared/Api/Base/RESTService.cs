@@ -51,7 +51,7 @@ namespace Eldavel.Mobile.Shared.Api.Base
             HttpStatusCode code = HttpStatusCode.Created;
 
             // A default token that never cancels; only the 180-second timeout ends a hung call.
-            var cts = new CancellationToken();
+            var cancellationToken = new CancellationToken();
             string serverUrl = server ?? AppSettings.AppSpecificConfig.ApiUrl;
             try
             {
@@ -65,21 +65,21 @@ namespace Eldavel.Mobile.Shared.Api.Base
                 if (AppSettings.AuthCookie != null)
                     handler.CookieContainer.Add(AppSettings.AuthCookie);
 
-                using (HttpClient request = new HttpClient(handler))
+                using (HttpClient client = new HttpClient(handler))
                 {
-                    request.DefaultRequestHeaders.Add(HEADER_APIKEY, AppSettings.ApiKey);
-                    request.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue(RESPONSE_TYPE));
-                    request.DefaultRequestHeaders.Add(HEADER_USERAGENT_KEY, HEADER_USERAGENT_VALUE);
-                    request.Timeout = TimeSpan.FromSeconds(WEBTIMEOUTSECONDS);
+                    client.DefaultRequestHeaders.Add(HEADER_APIKEY, AppSettings.ApiKey);
+                    client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue(RESPONSE_TYPE));
+                    client.DefaultRequestHeaders.Add(HEADER_USERAGENT_KEY, HEADER_USERAGENT_VALUE);
+                    client.Timeout = TimeSpan.FromSeconds(WEBTIMEOUTSECONDS);
 
                     if (optionalHeaders != null)
                     {
                         foreach (var header in optionalHeaders)
                         {
                             if (header.Key == Constants.HTTP_HEADER_AUTHORIZATION)
-                                request.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(header.Value);
+                                client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue(header.Value);
                             else
-                                request.DefaultRequestHeaders.Add(header.Key, header.Value);
+                                client.DefaultRequestHeaders.Add(header.Key, header.Value);
                         }
                     }
 
@@ -87,17 +87,17 @@ namespace Eldavel.Mobile.Shared.Api.Base
                     switch (type)
                     {
                         case RequestType.POST:
-                            response = await request.PostAsync(GetMethodUrl(webMethod, serverUrl), content, cts);
+                            response = await client.PostAsync(GetMethodUrl(webMethod, serverUrl), content, cancellationToken);
                             break;
                         case RequestType.PUT:
-                            response = await request.PutAsync(GetMethodUrl(webMethod, serverUrl), content, cts);
+                            response = await client.PutAsync(GetMethodUrl(webMethod, serverUrl), content, cancellationToken);
                             break;
                         case RequestType.DELETE:
-                            response = await request.DeleteAsync(GetMethodUrl(webMethod, serverUrl), cts);
+                            response = await client.DeleteAsync(GetMethodUrl(webMethod, serverUrl), cancellationToken);
                             break;
                         case RequestType.GET:
                         default:
-                            response = await request.GetAsync(GetMethodUrl(webMethod, serverUrl), cts);
+                            response = await client.GetAsync(GetMethodUrl(webMethod, serverUrl), cancellationToken);
                             break;
                     }
                     code = response.StatusCode;
@@ -196,21 +196,21 @@ namespace Eldavel.Mobile.Shared.Api.Base
             // parsed as JSON.
             if (responseString != null && (responseString.Contains(SUCCESSWITHTRUE) || !responseString.Contains(DOCTYPE)))
             {
-                var tuple = JsonConvert.DeserializeObject<ServiceResponse<T>>(responseString);
+                var serviceResponse = JsonConvert.DeserializeObject<ServiceResponse<T>>(responseString);
 
                 // Cookies are kept only from successful calls to the main API, so other servers
                 // cannot replace the auth cookie.
-                if (tuple.Success && AppSettings.AppSpecificConfig.ApiUrl == server)
+                if (serviceResponse.Success && AppSettings.AppSpecificConfig.ApiUrl == server)
                 {
                     var cookies = GetAllCookies(handler.CookieContainer)?.ToList();
                     // Only the first cookie found is kept, and the collection is enumerated a
                     // second time to fetch it.
                     AppSettings.AuthCookie = cookies != null && cookies.Any() ? GetAllCookies(handler.CookieContainer).ToList()[0] : null;
                 }
-                tuple.HttpStatusCode = (int)response.StatusCode;
-                tuple.HttpStatus = response.StatusCode;
+                serviceResponse.HttpStatusCode = (int)response.StatusCode;
+                serviceResponse.HttpStatus = response.StatusCode;
 
-                return tuple;
+                return serviceResponse;
             }
 
             // -2 marks a non-JSON (HTML) reply, separate from the -1 used for exceptions.

@@ -29,12 +29,12 @@ namespace Eldavel.Mobile.Shared.Api.IncidentManager
         {
             var completed = false;
             var lastSyncDate = AppSettings.SyncSettings.LastSyncDateFormatted;
-            var array = new int[0];
+            var taskIds = new int[0];
             Logger.LogInfo(CLASSNAME, "DownloadSync", "Downloading data from server", lastSyncDate);
             // Blocks on the async call via Result, so this must not run on a thread the awaited
             // continuation needs.
             var taskResponse = AppSettings.SyncTaskService
-                .GetLatestTasksAsync(lastSyncDate, array)
+                .GetLatestTasksAsync(lastSyncDate, taskIds)
                 ?.Result;
 
             Logger.LogDebug(CLASSNAME, "DownloadSync", "Download complete", lastSyncDate, taskResponse?.Result?.ToJson());

@@ -27,7 +27,7 @@ namespace Eldavel.Mobile.Shared.Api.IncidentManager
         #region WebView
         private const string WEB_REPORTJSONPARAM = "report={0}";
         #endregion
-        private const string WEB_REPORTASSETAUDITORURL = "Pages/IncidentReporting/Index.aspx";
+        private const string WEB_REPORTINCIDENTREPORTINGURL = "Pages/IncidentReporting/Index.aspx";
 
         /// <summary>
         /// Sends LastSyncDate as a form field; taskIds is not sent.
@@ -39,7 +39,7 @@ namespace Eldavel.Mobile.Shared.Api.IncidentManager
                 new KeyValuePair<string, string>("LastSyncDate", lastSyncDate),
             });
 
-            return (ServiceResponse<object>)await RESTService.CallAsync<IMDownloadData>(
+            return await RESTService.CallAsync<IMDownloadData>(
                 RequestType.POST, WEBMETHOD_GETLATEST, formContent);
         }
 
@@ -59,7 +59,7 @@ namespace Eldavel.Mobile.Shared.Api.IncidentManager
         public string GetReportViewAsync(string data)
         {
             byte[] byteArray = Encoding.ASCII.GetBytes(string.Format(WEB_REPORTJSONPARAM, WebUtility.UrlEncode(data)));
-            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(AppSettings.FileViewerUrl + WEB_REPORTASSETAUDITORURL);
+            HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(AppSettings.FileViewerUrl + WEB_REPORTINCIDENTREPORTINGURL);
             webRequest.Method = Constants.WEB_REPORTMETHOD;
             webRequest.ContentType = Constants.WEB_REPORTCONTENTTYPE;
 
@@ -78,9 +78,9 @@ namespace Eldavel.Mobile.Shared.Api.IncidentManager
         public async Task<ServiceResponse<object>> SendCompletedTaskAsync(object uploadData)
         {
             var httpPostData = new StringContent(uploadData.ConvertToJson(), Encoding.UTF8, Constants.WEB_CONTENTTYPE_JSON);
-            // The body deserialises as a bool result and is then cast to the object-typed response
-            // the sync code expects.
-            return (ServiceResponse<object>)await RESTService.CallAsync<bool>(
+            // The body deserialises as a bool result and is then converted to the object-typed
+            // response the sync code expects.
+            return await RESTService.CallAsync<bool>(
                 RequestType.POST, WEBMETHOD_SENDCOMPLETED, httpPostData);
         }
     }

@@ -73,7 +73,7 @@ namespace Eldavel.Mobile.Shared.Data.LIMS
         }
 
         /// <summary>
-        /// Lists buildings that InsertOrUpdatedata1 has flagged as history, each with its site
+        /// Lists buildings that InsertOrUpdateHistoryBuilding has flagged as history, each with its site
         /// name.
         /// </summary>
         public static IEnumerable<BuildingSite> GetBuildingsByHistory()
@@ -237,7 +237,7 @@ namespace Eldavel.Mobile.Shared.Data.LIMS
         /// non-zero assetId marks an edit, so the old links for that asset are cleared first. The
         /// updated record is returned, with its ids filled in.
         /// </summary>
-        public static MapRecord InsertOrUpdatedata(MapRecord data, int assetId)
+        public static MapRecord InsertOrUpdateData(MapRecord data, int assetId)
         {
             if (assetId != 0)
             {
@@ -394,7 +394,7 @@ namespace Eldavel.Mobile.Shared.Data.LIMS
         /// IsHistory = 1 and stores the customer name, which makes it appear in
         /// GetBuildingsByHistory. New ids are again the current maximum plus one.
         /// </summary>
-        public static MapRecord InsertOrUpdatedata1(MapRecord data)
+        public static MapRecord InsertOrUpdateHistoryBuilding(MapRecord data)
         {
             data.OrgId = LimsUtil.SelectedClientOrg;
             int maxSiteId = DataService.ExecuteScalar<int>("SELECT IFNULL(MAX(SiteId), 0) AS SiteId FROM Site");
@@ -533,23 +533,23 @@ namespace Eldavel.Mobile.Shared.Data.LIMS
             // handled on the data as it was on entry.
             if (sampleCount == 1)
             {
-                var queryOne = $"SELECT EntityId, SiteId, BuildingId, AssetId FROM Map_Entity WHERE AssetId = {assetId} AND EntityType = 'S'";
-                var result = DataService.ExecuteQuery<MapEntity>(queryOne);
+                var siteQuery = $"SELECT EntityId, SiteId, BuildingId, AssetId FROM Map_Entity WHERE AssetId = {assetId} AND EntityType = 'S'";
+                var siteRows = DataService.ExecuteQuery<MapEntity>(siteQuery);
                 MapEntity siteResult;
-                if (result == null) { siteResult = null; }
-                else { siteResult = result.FirstOrDefault(); }
+                if (siteRows == null) { siteResult = null; }
+                else { siteResult = siteRows.FirstOrDefault(); }
 
-                var queryTwo = $"SELECT EntityId, SiteId, BuildingId, AssetId FROM Map_Entity WHERE AssetId = {assetId} AND EntityType = 'B'";
-                var resultTwo = DataService.ExecuteQuery<MapEntity>(queryTwo);
+                var buildingQuery = $"SELECT EntityId, SiteId, BuildingId, AssetId FROM Map_Entity WHERE AssetId = {assetId} AND EntityType = 'B'";
+                var buildingRows = DataService.ExecuteQuery<MapEntity>(buildingQuery);
                 MapEntity buildingResult;
-                if (resultTwo == null) { buildingResult = null; }
-                else { buildingResult = resultTwo.FirstOrDefault(); }
+                if (buildingRows == null) { buildingResult = null; }
+                else { buildingResult = buildingRows.FirstOrDefault(); }
 
-                var queryThree = $"SELECT EntityId, SiteId, BuildingId, AssetId FROM Map_Entity WHERE AssetId = {assetId} AND EntityType = 'A'";
-                var resultThree = DataService.ExecuteQuery<MapEntity>(queryThree);
+                var assetQuery = $"SELECT EntityId, SiteId, BuildingId, AssetId FROM Map_Entity WHERE AssetId = {assetId} AND EntityType = 'A'";
+                var assetRows = DataService.ExecuteQuery<MapEntity>(assetQuery);
                 MapEntity assetResult;
-                if (resultThree == null) { assetResult = null; }
-                else { assetResult = resultThree.FirstOrDefault(); }
+                if (assetRows == null) { assetResult = null; }
+                else { assetResult = assetRows.FirstOrDefault(); }
 
                 // Counts are taken before this link row is deleted, so a count of 1 means this
                 // link is the only user. When the site is unused, its building and asset go with

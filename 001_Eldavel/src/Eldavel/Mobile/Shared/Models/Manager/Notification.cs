@@ -89,23 +89,23 @@ namespace Eldavel.Mobile.Shared.Models.Manager
                     CreatedDatetime.ParseDateTime().Ticks).Duration();
                 double secs = System.Math.Abs(timeSpan.TotalSeconds);
 
-                if (secs < SECOND * 60)
+                if (secs < MINUTE)
                     return timeSpan.Seconds.ToString() + " secs";
-                if (secs < 2 * MINUTE)
+                if (secs < TWO_MINS * MINUTE)
                     return "a min";
-                if (secs < 45 * MINUTE)
+                if (secs < FOURTYFIVE_MINS * MINUTE)
                     return timeSpan.Minutes.ToString() + " mins";
-                if (secs < 90 * MINUTE)
+                if (secs < NINETY_MINS * MINUTE)
                     return "an hr";
-                if (secs < 24 * HOUR)
+                if (secs < TWENTYFOUR_HRS * HOUR)
                     return timeSpan.Hours.ToString() + " hrs";
-                if (secs < 48 * HOUR)
+                if (secs < FOURTYEIGHT_HRS * HOUR)
                     return "yesterday";
-                if (secs < 30 * DAY)
+                if (secs < THIRTY_DAYS * DAY)
                     return timeSpan.Days.ToString() + " days";
                 // Months are days divided by 30, rounded down.
-                if (secs < 12 * MONTH)
-                    return (timeSpan.Days / 30).ToString() + " months";
+                if (secs < TWELVE_MONTH * MONTH)
+                    return (timeSpan.Days / THIRTY_DAYS).ToString() + " months";
 
                 return String.Empty;
             }

@@ -21,8 +21,8 @@ namespace Eldavel.Mobile.Shared.Forms.Components.WebView
         {
             try
             {
-                var functionalTypes = (JavascriptFunctionalTypes)JsonConvert.DeserializeObject<JavascriptDataModelBase>(data).Functiontype;
-                switch (functionalTypes)
+                var functionType = (JavascriptFunctionalTypes)JsonConvert.DeserializeObject<JavascriptDataModelBase>(data).Functiontype;
+                switch (functionType)
                 {
                     case JavascriptFunctionalTypes.ScormTrace:
                         await ScormTrace(data);
@@ -119,8 +119,8 @@ namespace Eldavel.Mobile.Shared.Forms.Components.WebView
                 CreatedDatetime = DateTime.Now
             });
 
-            var isTrainingComplete = TrainingData.TrainingStatus(courseId)?.ToLowerInvariant();
-            if (isTrainingComplete == "not started")
+            var trainingStatus = TrainingData.TrainingStatus(courseId)?.ToLowerInvariant();
+            if (trainingStatus == "not started")
             {
                 TrainingData.UpdateTrainingStatus(courseId);
             }

@@ -25,7 +25,7 @@ namespace Eldavel.Mobile.Shared.Forms.Components.Accounts.Views
 
                 // The overlay is black with partial alpha, so the form stays visible but dimmed
                 // behind the white wait box.
-                gl_indicator.BackgroundColor = new Color(0, 0, 0, Constants.MAGICNUMBER_ZEROPOINTTWO); ;
+                gl_indicator.BackgroundColor = new Color(0, 0, 0, Constants.MAGICNUMBER_ZEROPOINTTWO);
             }
             catch (Exception ex)
             {
