@@ -398,13 +398,13 @@ namespace LIMS.ViewModels
                     // The site ids whose name equals the current site text are joined with commas,
                     // for example ids 3 and 7 give "3,7". If no name matches, the string is empty
                     // and no lookup is made.
-                    string buildingIds =
+                    string siteIds =
                         string.Join<int>(',', Sites
                             .Where(x => x.SiteName.EqualTo(SelectedSite.SiteName))
                             .Select(x => x.SiteId));
-                    if (!string.IsNullOrEmpty(buildingIds))
+                    if (!string.IsNullOrEmpty(siteIds))
                     {
-                        var buildings = SampleData.GetBuildings(buildingIds);
+                        var buildings = SampleData.GetBuildings(siteIds);
                         if (buildings.Any())
                         {
                             // A picked building, meaning a non-zero id, keeps only that one row.

@@ -1079,17 +1079,16 @@ namespace LIMS.ViewModels
         /// <param name="obj">Sender Object.</param>
         private void TemperatureChanged(object obj)
         {
-            // This is the full entered text, not a length, despite the variable name.
-            var textLength = obj?.ToString();
+            var text = obj?.ToString();
             // Only the digits before the decimal point are counted. For example, "1234.5" gives 4,
             // and "123" gives 3.
-            var charLength = !textLength.IsNullOrEmpty() && textLength.IndexOf(".") != -1 ? textLength.Substring(0, textLength.IndexOf(".")).Length : textLength.Length;
+            var charLength = !text.IsNullOrEmpty() && text.IndexOf(".") != -1 ? text.Substring(0, text.IndexOf(".")).Length : text.Length;
             // More than 6 integer digits, or exactly 3 decimals, drops the last character.
             // "1234567" becomes "123456" and "12.345" becomes "12.34". This caps input at 6
             // integer digits and 2 decimals.
-            if (charLength > 6 || Regex.IsMatch(textLength, "^[0-9]*\\.[0-9]{3}$"))
+            if (charLength > 6 || Regex.IsMatch(text, "^[0-9]*\\.[0-9]{3}$"))
             {
-                Temperature = textLength.Substring(0, textLength.Length - 1);
+                Temperature = text.Substring(0, text.Length - 1);
             }
         }
 
@@ -1354,11 +1353,11 @@ namespace LIMS.ViewModels
                     SelectedAsset.SpaceName = SpaceName;
                     // Every saved asset id that matches this building, type, area, space and name
                     // is gathered for the duplicate search.
-                    var selectedAsset = SampleData.SelectedAssetIds(SelectedAsset, primaryOrgId)?.Select(x => x.PropInt);
+                    var assetIds = SampleData.SelectedAssetIds(SelectedAsset, primaryOrgId)?.Select(x => x.PropInt);
 
                     // A sample counts as a duplicate when it has the same analysis type, matrix
                     // type and exact sampling time on any of the matching assets.
-                    var existingSampleId = SampleData.CheckExistingSampleData(SelectedAnalysis.AnalysisTypeId, SelectedMatrixType.MatrixTypeId, dateTimeSample.ToDateTimeString(Constants.FORMAT_DATETIMESYNC), string.Join(',', selectedAsset ?? null));
+                    var existingSampleId = SampleData.CheckExistingSampleData(SelectedAnalysis.AnalysisTypeId, SelectedMatrixType.MatrixTypeId, dateTimeSample.ToDateTimeString(Constants.FORMAT_DATETIMESYNC), string.Join(',', assetIds));
                     if (existingSampleId != 0)
                     {
                         // A match is allowed only when it is the very sample being edited. For a

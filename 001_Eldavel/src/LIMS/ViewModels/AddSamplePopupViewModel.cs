@@ -27,7 +27,7 @@ namespace LIMS.ViewModels
         private int _jobId;
         private int _sampleLength;
         private string _matrixName;
-        private int _number;
+        private int _lastSampleCount;
         private int _matrixId;
         private string _customer;
 
@@ -137,12 +137,12 @@ namespace LIMS.ViewModels
 
         }
 	  #endregion
-        private void EditData(int matrixId, int jobId, int sampleLenght,string matrixName)
+        private void EditData(int matrixId, int jobId, int sampleLength,string matrixName)
         {
             MatrixId = matrixId;
             JobId = jobId;
             _customer = SampleData.GetCustomerName(jobId);
-            SampleLength = sampleLenght;
+            SampleLength = sampleLength;
             _matrixName = matrixName;
             // A job that already holds 20 or more samples starts at 0, which makes Add do nothing;
             // otherwise the batch starts at 1.
@@ -224,21 +224,20 @@ namespace LIMS.ViewModels
         /// </summary>
         string GenerateCocNo(int num)
         {
-            var nameInitials = Name;
-            var refName = "";
+            var initials = "";
             // Takes the first character of each space-separated part of the user's full name; the
             // user must be logged in with a name.
-            nameInitials.Split(' ').ToList().ForEach(i => { refName += i[0]; });
+            Name.Split(' ').ToList().ForEach(i => { initials += i[0]; });
             // Hours and minutes are not zero-padded, so the time part varies in length, but it
             // never contains a dash, which keeps the third dash-separated field as the sequence.
             var dateTime = DateTime.Now.ToString("ddMMyHms");
 
-            return (refName + "-" + dateTime + "-0" + num).Replace(" ", "");
+            return (initials + "-" + dateTime + "-0" + num).Replace(" ", "");
         }
 
         private bool Savefunction()
         {
-            var newSample = "";
+            var cocNo = "";
             int num;
 
             var lvmSettings = LvmUtil.Setting;
@@ -253,26 +252,26 @@ namespace LIMS.ViewModels
             // 10.
             for (var i = num; i < (SampleCount + num); i++)
             {
-                newSample = GenerateCocNo(i + 1);
+                cocNo = GenerateCocNo(i + 1);
                 SampleData.InsertOrUpdateSample(new Eldavel.Mobile.Shared.Models.LIMS.Sample()
                 {
                     MatrixTypeId = MatrixId,
                     PrimaryOrgId = LimsUtil.SelectedClientOrg,
                     SecondaryOrgId = LimsUtil.SelectedLabOrg,
-                    CocNo = newSample,
+                    CocNo = cocNo,
                     Customer = _customer,
                     JobId = JobId
                 }, 0);
 
             }
             // Only the last number generated is stored, so the next batch continues after it.
-            LvmUtil.UpdateApplicationSettingsCocNo(newSample);
+            LvmUtil.UpdateApplicationSettingsCocNo(cocNo);
             return true;
         }
 
         /// <summary>
         /// Validates a typed count: an out-of-range value reverts to the last accepted value held
-        /// in _number.
+        /// in _lastSampleCount.
         /// </summary>
         private void SampleChanged(object obj)
         {
@@ -284,7 +283,7 @@ namespace LIMS.ViewModels
                 // such as "-" or ".", also reverts.
                 if (!int.TryParse(text, out var count) || count > 20 - SampleLength || count < 0)
                 {
-                    SampleCount = _number;
+                    SampleCount = _lastSampleCount;
                 }
             }
             else
@@ -292,7 +291,7 @@ namespace LIMS.ViewModels
                 SampleCount = 0;
             }
 
-            _number = SampleCount;
+            _lastSampleCount = SampleCount;
 
         }
 

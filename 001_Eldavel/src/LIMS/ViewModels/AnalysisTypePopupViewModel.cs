@@ -168,8 +168,8 @@ namespace LIMS.ViewModels
         {
             SampleId = sampleId;
             Matrix = matrix;
-            var getSamples = SampleData.GetSamplesById(SampleId);
-            CocNo = "SAMPLE " + getSamples.CocNo;
+            var sample = SampleData.GetSamplesById(SampleId);
+            CocNo = "SAMPLE " + sample.CocNo;
             // Marks the analysis type already set on the sample; named entries are sorted ahead of
             // blank ones.
             AnalysisTypeList = new ObservableCollection<AnalysisTypeSamples>(SampleData.GetAnalysisTypeBySamples
@@ -177,7 +177,7 @@ namespace LIMS.ViewModels
                 {
                     // This sets the flag on the objects returned by GetAnalysisTypeBySamples
                     // rather than on copies made here.
-                    if (getSamples.AnalysisTypeId == x.AnalysisTypeId) x.IsAnalysisSelected = true;
+                    if (sample.AnalysisTypeId == x.AnalysisTypeId) x.IsAnalysisSelected = true;
                     return x;
                 }).ToList().OrderByDescending(x => !string.IsNullOrEmpty(x.AnalysisTypeName)));
         }

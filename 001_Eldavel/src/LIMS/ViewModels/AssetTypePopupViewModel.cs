@@ -114,7 +114,7 @@ namespace LIMS.ViewModels
         public AssetTypePopupViewModel()
         {
             SearchCommand = new Command(OnSearch);
-            GridCommand = new Command(RedirectToSelectSamplePage);
+            GridCommand = new Command(OnAssetTypeSelected);
             BackCommand = new Command(Back);
             IsDataVisible = true;
             LoadData();
@@ -133,11 +133,11 @@ namespace LIMS.ViewModels
             JobId = jobId;
             // Only the first building/site pair for the job is used; its BuildingId is sent back
             // when navigating back.
-            var siteId = SampleData.GetBuildingAndSiteIds(JobId).FirstOrDefault();
-            BuildingId = siteId.BuildingId;
+            var building = SampleData.GetBuildingAndSiteIds(JobId).FirstOrDefault();
+            BuildingId = building.BuildingId;
         }
 
-        private void RedirectToSelectSamplePage(object obj)
+        private void OnAssetTypeSelected(object obj)
         {
             // The command parameter must be the tapped Grid whose BindingContext is an AssetType
             // item.

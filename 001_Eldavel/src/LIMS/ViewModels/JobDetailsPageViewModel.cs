@@ -28,14 +28,14 @@ namespace LIMS.ViewModels
 
         private ObservableCollection<MatrixTypeSample> _sampleList;
         private ObservableCollection<BuildingSite> BuildingList;
-        private int _buldingId, JobId;
-        private string _buldingName, _jobRef, _updatedDateTime, _noOfSamples, _draft, _companyName, _draftColor;
+        private int _buildingId, JobId;
+        private string _buildingName, _jobRef, _updatedDateTime, _noOfSamples, _draft, _companyName, _draftColor;
         private bool _isDataVisible, _isSaved;
         public string CompanyName { get { return _companyName; } set { if (_companyName != value) { _companyName = value; OnPropertyChanged(nameof(CompanyName)); } } }
         public string AssignedTo => (AppSettings.LocalUser?.FullName);
         public bool IsDataVisible { get { return _isDataVisible; } set { if (_isDataVisible != value) { _isDataVisible = value; OnPropertyChanged(nameof(IsDataVisible)); } } }
-        public string BuildingName { get { return _buldingName; } set { if (_buldingName != value) { _buldingName = value; OnPropertyChanged(nameof(BuildingName)); } } }
-        public int BuildingId { get { return _buldingId; } set { if (_buldingId != value) { _buldingId = value; OnPropertyChanged(nameof(BuildingId)); } } }
+        public string BuildingName { get { return _buildingName; } set { if (_buildingName != value) { _buildingName = value; OnPropertyChanged(nameof(BuildingName)); } } }
+        public int BuildingId { get { return _buildingId; } set { if (_buildingId != value) { _buildingId = value; OnPropertyChanged(nameof(BuildingId)); } } }
         public string NoOfSamples { get { return _noOfSamples; } set { if (_noOfSamples != value) { _noOfSamples = value; OnPropertyChanged(nameof(NoOfSamples)); } } }
         public string JobRef { get { return _jobRef; } set { if (_jobRef != value) { _jobRef = value; OnPropertyChanged(nameof(JobRef)); } } }
         public bool IsSaved { get { return _isSaved; } set { if (_isSaved != value) { _isSaved = value; OnPropertyChanged(nameof(IsSaved)); } } }
@@ -87,8 +87,8 @@ namespace LIMS.ViewModels
 
             // FirstOrDefault returns null when no organisation matches LimsUtil.SelectedOrg; the
             // company name then stays empty.
-            var _selectedOrg = new ObservableCollection<Organisation>(LimsUtil.Orgs).FirstOrDefault(x => x.OrgID == LimsUtil.SelectedOrg);
-            CompanyName = _selectedOrg?.CompanyName;
+            var selectedOrg = new ObservableCollection<Organisation>(LimsUtil.Orgs).FirstOrDefault(x => x.OrgID == LimsUtil.SelectedOrg);
+            CompanyName = selectedOrg?.CompanyName;
         }
 
         private void RedirectToSelectSamplePage(object obj)
@@ -120,13 +120,13 @@ namespace LIMS.ViewModels
                     return;
                 }
 
-                var jobList = SampleData.GetJobByBuildingId(BuildingId);
+                var buildingJob = SampleData.GetJobByBuildingId(BuildingId);
                 // JobRefCheck returns a non-zero job id when the reference already exists; it is
                 // accepted only if it is this building's own job.
-                var job = SampleData.JobRefCheck(JobRef);
-                if (job != 0)
+                var referencedJobId = SampleData.JobRefCheck(JobRef);
+                if (referencedJobId != 0)
                 {
-                    if (jobList?.JobId != job || jobList == null)
+                    if (buildingJob?.JobId != referencedJobId || buildingJob == null)
                     {
                         DependencyService.Get<INotification>().Alert(Constants.ERR_JOBREF, TSpan.TLong);
                         return;
@@ -179,11 +179,11 @@ namespace LIMS.ViewModels
         {
             try
             {
-                var jobList = SampleData.GetJobByBuildingId(BuildingId);
-                var job = SampleData.JobRefCheck(JobRef);
-                if (job != 0)
+                var buildingJob = SampleData.GetJobByBuildingId(BuildingId);
+                var referencedJobId = SampleData.JobRefCheck(JobRef);
+                if (referencedJobId != 0)
                 {
-                    if (jobList?.JobId != job || jobList == null)
+                    if (buildingJob?.JobId != referencedJobId || buildingJob == null)
                     {
                         MainMasterDetailPage.PopPageAction?.Invoke();
                         AddJobPageViewModel.LoadDataAction?.Invoke();
@@ -209,14 +209,14 @@ namespace LIMS.ViewModels
         {
             // IsSaved true means draft, stored as 0; false means completed, stored as 1, matching
             // the check in EditData.
-            var jobList = new Job
+            var job = new Job
             {
                 JobRef = JobRef,
                 BuildingId = BuildingId,
                 UpdatedDateTime = DateTime.UtcNow,
                 IsSaved = IsSaved?0:1
             };
-            return SampleData.InsertOrUpdateJob(jobList);
+            return SampleData.InsertOrUpdateJob(job);
         }
 
         private void EditData(int buildingId)
@@ -228,14 +228,14 @@ namespace LIMS.ViewModels
             BuildingId = buildingId;
             if (SampleData.GetJobByBuildingId(buildingId) != null)
             {
-                var jobList = SampleData.GetJobByBuildingId(buildingId);
-                JobRef = jobList.JobRef;
+                var job = SampleData.GetJobByBuildingId(buildingId);
+                JobRef = job.JobRef;
                 // InsertOrUpdateJob stores UpdatedDateTime in UTC; it is shown in local time.
-                var saved = jobList.UpdatedDateTime.ToLocalTime();
+                var saved = job.UpdatedDateTime.ToLocalTime();
                 var time = saved.ToString("HH:mm");
                 var date = saved.ToString("dd/MM/yyyy");
                 UpdatedDateTime = "Saved:" + time + ", " + date;
-                JobId = jobList.JobId;
+                JobId = job.JobId;
                 // Shown as "3 of 5 Samples added": the collected count, then the count from
                 // GetAllSampleCount.
                 NoOfSamples = SampleData.GetSamplesCollectedbyJobId(JobId) + " of " + SampleData.GetAllSampleCount(JobId) + " Samples added";
@@ -247,7 +247,7 @@ namespace LIMS.ViewModels
                 }
                 // A completed job turns IsSaved false, so a later save keeps it stored as 1
                 // (completed).
-                if (jobList.IsSaved == 1)
+                if (job.IsSaved == 1)
                 {
                     IsSaved = false;
                     Draft = "Completed";

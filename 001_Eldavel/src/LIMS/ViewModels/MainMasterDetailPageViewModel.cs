@@ -153,9 +153,9 @@ namespace LIMS.ViewModels
         /// Clearing the static navigation actions makes the ?.Invoke calls elsewhere do nothing
         /// until MainMasterDetailPage sets them again.
         /// </summary>
-        public static void ClearActions(bool _isClearNavigation)
+        public static void ClearActions(bool clearNavigation)
         {
-            if (_isClearNavigation)
+            if (clearNavigation)
             {
                 MainMasterDetailPage.PushPageAction = null;
                 MainMasterDetailPage.PresentAction = null;

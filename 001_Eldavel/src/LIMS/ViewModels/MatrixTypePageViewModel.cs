@@ -62,7 +62,7 @@ namespace LIMS.ViewModels
             // Prefixes each name with its position letter. This assumes GetSysMatrixType returns
             // new objects on each read; if the same objects come back, each reload adds another
             // prefix.
-            MatrixTypeList = new ObservableCollection<SysMatrixType>(MatrixTypeList.Select((x, c) => { x.MatrixType = (RandomString(c) + ". " + x.MatrixType); return x; }).ToList());
+            MatrixTypeList = new ObservableCollection<SysMatrixType>(MatrixTypeList.Select((x, c) => { x.MatrixType = (ToLetterLabel(c) + ". " + x.MatrixType); return x; }).ToList());
         }
 
         private void EditData(int jobId)
@@ -99,14 +99,14 @@ namespace LIMS.ViewModels
             // Filters the full list, so letters are given again by position in the filtered
             // result, not kept from the full list.
             MatrixTypeList = new ObservableCollection<SysMatrixType>(SampleData.GetSysMatrixType.Where(x => x.MatrixType.StringContains(searchText)));
-            MatrixTypeList = new ObservableCollection<SysMatrixType>(MatrixTypeList.Select((x, c) => { x.MatrixType = (RandomString(c) + ". " + x.MatrixType); return x; }).ToList());
+            MatrixTypeList = new ObservableCollection<SysMatrixType>(MatrixTypeList.Select((x, c) => { x.MatrixType = (ToLetterLabel(c) + ". " + x.MatrixType); return x; }).ToList());
         }
 
         /// <summary>
         /// Maps 0 to 25 onto A to Z, then 26 to AA, 27 to AB, and 52 to BA. From 702 on, the
         /// first-letter index passes Z and indexing throws.
         /// </summary>
-        public static string RandomString(int index)
+        public static string ToLetterLabel(int index)
         {
             string key = "";
             if (index >= "ABCDEFGHIJKLMNOPQRSTUVWXYZ".Length)

@@ -796,19 +796,19 @@ namespace LIMS.ViewModels
         {
             try
             {
-                var textLength = obj?.ToString();
-                if (textLength.IsNullOrEmpty())
+                var text = obj?.ToString();
+                if (text.IsNullOrEmpty())
                 {
                     return;
                 }
 
                 // Only the digits before the decimal point are counted, e.g. "1234.5" gives 4.
-                var charLength = textLength.IndexOf(".") != -1 ? textLength.Substring(0, textLength.IndexOf(".")).Length : textLength.Length;
+                var charLength = text.IndexOf(".") != -1 ? text.Substring(0, text.IndexOf(".")).Length : text.Length;
                 // More than 6 integer digits, or exactly 3 decimals, drops the last character, so
                 // input is capped at 6 integer digits and 2 decimals.
-                if (charLength > 6 || Regex.IsMatch(textLength, "^[0-9]*\\.[0-9]{3}$"))
+                if (charLength > 6 || Regex.IsMatch(text, "^[0-9]*\\.[0-9]{3}$"))
                 {
-                    Temperature = textLength.Substring(0, textLength.Length - 1);
+                    Temperature = text.Substring(0, text.Length - 1);
                 }
             }
             catch (Exception ex) when (ex != null)
@@ -982,16 +982,16 @@ namespace LIMS.ViewModels
 
                 // A sample counts as a duplicate when it has the same analysis type and matrix
                 // type on the same day on one of the matching assets.
-                var selectedAsset = SampleData.SelectedAssetIds(new Asset() { BuildingId = _buildingId, AssetName = AssetName.Trim(), AssetTypeId = _assetTypeId, AreaName = AreaName.Trim(), SpaceName = SpaceName.Trim() }, LimsUtil.SelectedClientOrg).Select(x => x.PropInt);
+                var assetIds = SampleData.SelectedAssetIds(new Asset() { BuildingId = _buildingId, AssetName = AssetName.Trim(), AssetTypeId = _assetTypeId, AreaName = AreaName.Trim(), SpaceName = SpaceName.Trim() }, LimsUtil.SelectedClientOrg).Select(x => x.PropInt);
 
                 // A typed name that matches no asset here must not repeat another asset's name.
-                if (!selectedAsset.Any() && SampleData.IsAssetExist(AssetName.Trim(), LimsUtil.SelectedClientOrg))
+                if (!assetIds.Any() && SampleData.IsAssetExist(AssetName.Trim(), LimsUtil.SelectedClientOrg))
                 {
                     validation = false;
                     errorMessage.AppendLine(Constants.MSG_ASSETALREADYEXIST);
                 }
                 var dateOfSample = dateTimeSample.ToDateTimeString(Constants.FORMAT_DATETIMESYNC);
-                var existingSampleId = SampleData.CheckExistingSampleData(_analysisTypeId, MatrixTypeId, dateOfSample, string.Join(',', selectedAsset));
+                var existingSampleId = SampleData.CheckExistingSampleData(_analysisTypeId, MatrixTypeId, dateOfSample, string.Join(',', assetIds));
                 if (existingSampleId != 0 && existingSampleId != _sampleId)
                 {
                     validation = false;

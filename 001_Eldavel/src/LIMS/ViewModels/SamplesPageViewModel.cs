@@ -154,10 +154,10 @@ namespace LIMS.ViewModels
                 IsNoDataVisible = true;
                 // Only a non-empty result sets the data flags. Both branches set both flags, so
                 // the no-data and data views never show at the same time.
-                var sample = SampleData.Samples;
-                if (sample.Any())
+                var samples = SampleData.Samples;
+                if (samples.Any())
                 {
-                    SampleList = new ObservableCollection<AssetSample>(sample.Select(x =>
+                    SampleList = new ObservableCollection<AssetSample>(samples.Select(x =>
                     {
                         // This overwrites DateOfSample on the same objects that SampleData.Samples
                         // returned, turning it into the long date text shown in the grid.
@@ -188,9 +188,9 @@ namespace LIMS.ViewModels
             {
                 var grid = obj as Xamarin.Forms.Grid;
                 _selectedSample = grid.BindingContext as AssetSample;
-                var samples = SampleData.GetSamplesById(_selectedSample.SampleId);
-                var jobname = SampleData.GetSamplesAndMatrix(samples.JobId);
-                var matrix = jobname.FirstOrDefault(x => x.MatrixTypeId == samples.MatrixTypeId);
+                var sample = SampleData.GetSamplesById(_selectedSample.SampleId);
+                var matrices = SampleData.GetSamplesAndMatrix(sample.JobId);
+                var matrix = matrices.FirstOrDefault(x => x.MatrixTypeId == sample.MatrixTypeId);
                 // The details page is pushed before its action is called, because that page's view
                 // model sets the action when it is built.
                 MainMasterDetailPage.PushPageAction?.Invoke(new SampleDetailsPage());

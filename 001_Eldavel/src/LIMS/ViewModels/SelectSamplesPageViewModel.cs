@@ -258,8 +258,7 @@ namespace LIMS.ViewModels
                              x.AssetDetails = x.AssetName + ", " + x.AssetTypeName + ", " + x.AreaName + ", " + x.SpaceName;
                             }
                             
-                             var test = x.AnalysisTypeName;
-                            x.NoOfTests = "Tests :"+ test;
+                            x.NoOfTests = "Tests :"+ x.AnalysisTypeName;
                             // IsCollected is stored as an int. Only 0 means not collected.
                             x.Collection=(x.IsCollected==0)?false:true;
                             return x;
@@ -269,10 +268,9 @@ namespace LIMS.ViewModels
                 // expected part is the "Samples need to be added" text.
                 NoOfSamples=SampleList.Where(x=>x.IsCollected == 1).Count().ToString() + "/" + NoOfSamples  + " Samples Needs to be collected"; 
             }
-            int onHold = SampleData.GetIsSavedJob(jobId);
             // A saved flag of 1 means the job is already submitted, so IsSaved becomes false. Any
             // other value leaves it true.
-            IsSaved = (onHold==1)?false:true ;
+            IsSaved = (SampleData.GetIsSavedJob(jobId)==1)?false:true ;
         }
         }
     }

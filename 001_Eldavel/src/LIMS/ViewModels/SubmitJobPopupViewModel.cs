@@ -19,7 +19,7 @@ namespace LIMS.ViewModels
          #region ***                   --- Variables ---                    ***
 
         private string _message;
-        private int jobId;
+        private int _jobId;
 
         #endregion
         #region ***                             --- Properties ---                        ***
@@ -63,13 +63,13 @@ namespace LIMS.ViewModels
          /// Stores the job id used later by SubmitJob. The longer warning appears whenever the two
          /// counts differ.
          /// </summary>
-         private void EditData(int job_Id)
+         private void EditData(int jobId)
         {
-            jobId = job_Id;
+            _jobId = jobId;
 
-            var sampleCount = SampleData.GetSamplesCollectedbyJobId(jobId);
-            var assetCount = SampleData.GetAllSampleCount(jobId);
-            Message=(sampleCount==assetCount) ? "Do you want to proceed?" :"Do you want to proceed?.If so unused COC numbers will be deleted";
+            var collectedCount = SampleData.GetSamplesCollectedbyJobId(jobId);
+            var totalCount = SampleData.GetAllSampleCount(jobId);
+            Message=(collectedCount==totalCount) ? "Do you want to proceed?" :"Do you want to proceed?.If so unused COC numbers will be deleted";
         }
         /// <summary>
         /// Errors while closing the popup are caught and ignored.
@@ -92,8 +92,8 @@ namespace LIMS.ViewModels
         /// </summary>
         private void SubmitJob(object obj)
         {
-            SampleData.DeleteSamplesByJobId(jobId);
-            SampleData.UpdateJobIsSave(jobId, 1);
+            SampleData.DeleteSamplesByJobId(_jobId);
+            SampleData.UpdateJobIsSave(_jobId, 1);
             PopupNavigation.Instance.PopAsync(true);
             DependencyService.Get<INotification>().Alert("Submitted the jobs successfully", TSpan.TLong);
             MainMasterDetailPage.PopPageAction.Invoke();

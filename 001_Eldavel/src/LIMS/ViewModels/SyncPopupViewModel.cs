@@ -92,7 +92,7 @@ namespace LIMS.ViewModels
                 DependencyService.Get<INotification>().Alert(Constants.ALERT_TURNONWIFI, TSpan.TLong);
                 return;
             }
-            var task = SyncService.Instance.RunSynchronizeAsync();
+            _ = SyncService.Instance.RunSynchronizeAsync();
             PopupNavigation.Instance.PopAsync(true);
             SyncPageViewModel.LoadDataAction?.Invoke();
         }

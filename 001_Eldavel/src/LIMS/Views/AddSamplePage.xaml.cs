@@ -31,7 +31,7 @@ namespace LIMS.Views
                 lst_site.ItemTemplate = CreateSiteItemTemplate();
                 lst_building.ItemTemplate = CreateBuildingTemplate();
                 lst_area.ItemTemplate = new DataTemplate(new AreaCellTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
-                lst_asset.ItemTemplate = new DataTemplate(new es { parentValues = new object[] { this } }.LoadDataTemplate);
+                lst_asset.ItemTemplate = new DataTemplate(new AssetCellTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
 
                 BindingContext = new AddSamplePageViewModel();
             }
@@ -203,7 +203,7 @@ namespace LIMS.Views
             }
         }
 
-        private sealed partial class es
+        private sealed partial class AssetCellTemplate
         {
             internal object[] parentValues;
 
