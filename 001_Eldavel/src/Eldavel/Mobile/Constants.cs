@@ -906,7 +906,7 @@ namespace Eldavel.Mobile
 
         public static readonly int DELAY_FOURHUNDRED = 400;
 
-        public static readonly int DELAY_FIVEHUNDRED = 4050;
+        public static readonly int DELAY_FOURTHOUSANDFIFTY = 4050;
 
         /// <summary>
         /// The constants in this region are named after their own values. Changing a value makes

@@ -89,7 +89,7 @@ namespace Eldavel.Mobile.Shared.Forms.Components.WebView
                 {
                     Device.BeginInvokeOnMainThread(async () =>
                     {
-                        await Task.Delay(Constants.DELAY_FIVEHUNDRED);
+                        await Task.Delay(Constants.DELAY_FOURTHOUSANDFIFTY);
                         DependencyService.Get<ILoading>().ShowLoadingPage();
                     });
                 }
