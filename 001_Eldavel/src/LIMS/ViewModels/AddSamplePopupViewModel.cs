@@ -202,8 +202,7 @@ namespace LIMS.ViewModels
                 if (SampleCount == 0)
                     return;
 
-                var response = Savefunction();
-                if (response)
+                if (Savefunction())
                 {
                     PopupNavigation.Instance.PopAsync();
                     // The source list is refreshed after the popup closes, so it shows the newly
