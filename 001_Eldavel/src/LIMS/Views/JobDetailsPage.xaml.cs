@@ -20,9 +20,9 @@ namespace LIMS.Views
             // buildingId is a hidden entry; empty text makes Convert.ToInt32 throw.
             var Job = SampleData.GetJobByBuildingId(Convert.ToInt32(buildingId.Text));
             int referencedJobId = SampleData.JobRefCheck(jobRef.Text);
-            // A nonzero referencedJobId that differs from this building's job, or any match when the building
-            // has no job, means the reference belongs to another job, so the page closes without
-            // saving. It is closed here, so the back press is reported as handled.
+            // A nonzero referencedJobId that differs from this building's job, or any match when
+            // the building has no job, means the reference belongs to another job, so the page
+            // closes without saving. It is closed here, so the back press is reported as handled.
             if (referencedJobId != 0 && (Job?.JobId != referencedJobId || Job == null))
             {
                 MainMasterDetailPage.PopPageAction?.Invoke();

@@ -55,8 +55,8 @@ namespace Eldavel.Mobile.Shared.Api
             return (await RESTService.CallAsync<bool>(RequestType.POST, WEBMETHOD_SENDCOMPLETED, requestContent));
         }
         /// <summary>
-        /// Posts "report=&lt;data&gt;", with data URL-encoded, to the file viewer page. Any exception returns null
-        /// rather than propagating.
+        /// Posts "report=&lt;data&gt;", with data URL-encoded, to the file viewer page. Any
+        /// exception returns null rather than propagating.
         /// </summary>
         public string GetReportViewAsync(string data)
         {

@@ -55,8 +55,9 @@ namespace Eldavel.Mobile.Shared.Api
             return (await RESTService.CallAsync<bool>(RequestType.POST, WEBMETHOD_SENDCOMPLETED, requestContent));
         }
         /// <summary>
-        /// Posts "report=&lt;data&gt;", with data URL-encoded, to the file viewer page and returns the response
-        /// body as a string. Any exception yields null, so callers must treat null as failure.
+        /// Posts "report=&lt;data&gt;", with data URL-encoded, to the file viewer page and returns
+        /// the response body as a string. Any exception yields null, so callers must treat null as
+        /// failure.
         /// </summary>
         public string GetReportViewAsync(string data)
         {

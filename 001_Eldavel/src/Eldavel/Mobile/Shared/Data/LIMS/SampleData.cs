@@ -73,8 +73,8 @@ namespace Eldavel.Mobile.Shared.Data.LIMS
         }
 
         /// <summary>
-        /// Lists buildings that InsertOrUpdateHistoryBuilding has flagged as history, each with its site
-        /// name.
+        /// Lists buildings that InsertOrUpdateHistoryBuilding has flagged as history, each with
+        /// its site name.
         /// </summary>
         public static IEnumerable<BuildingSite> GetBuildingsByHistory()
         {
